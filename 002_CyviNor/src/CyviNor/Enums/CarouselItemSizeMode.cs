@@ -1,0 +1,11 @@
+namespace CyviNor.Enums
+{
+	/// <summary>
+	/// Whether carousel items take the host's size or keep their own.
+	/// </summary>
+	public enum CarouselItemSizeMode
+	{
+		SameAsHost,
+		Unique
+	}
+}

@@ -1,0 +1,52 @@
+using CyviNor.Common.Extensions;
+using CyviNor.Dtos;
+using CyviNor.Enums;
+using CyviNor.Events;
+using CyviNor.Modules.Account.ViewModels;
+using CyviNor.Modules.Account.Views;
+using CyviNor.Services;
+using Prism.Events;
+using Prism.Ioc;
+using Prism.Modularity;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using VpnSDK.Interfaces;
+
+namespace CyviNor.Modules.Account
+{
+    /// <summary>
+    /// Prism module that builds the account screen and announces it to the shell through a
+    /// registration event instead of a region.
+    /// </summary>
+    public class AccountModule : IModule
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public AccountModule(IEventAggregator agg)
+        {
+            Aggregator = agg;
+        }
+
+        IEventAggregator Aggregator { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void OnInitialized(IContainerProvider containerProvider)
+        {
+            AccountView accountView = containerProvider.Resolve<AccountView>();
+            var style = Application.Current.Resources["AccountIconStyle"] as Style;
+
+            // Name is a localization key, not display text; the shell is expected to resolve it.
+            ModuleRegistration settingsRegistration = new ModuleRegistration { Id = ScreenType.Account, Name = "CyviNor:Strings:account.title", View = accountView, IconStyle = style };
+            // Publishing happens after the view is resolved, so subscribers receive a ready view
+            // instance.
+            Aggregator.GetEvent<ModuleRegistrationEvent>().Publish(settingsRegistration);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // Registered as transient types; each Resolve creates a new view and view model.
+            containerRegistry.Register<AccountView>();
+            containerRegistry.Register<AccountViewModel>();
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Diagnostics;
+using System.Windows;
+
+namespace UILib.Utils
+{
+    public static class ClipboardHelper
+    {
+        /// <summary>
+        /// Copies the provided string to the clipboard by invoking <see cref="Clipboard.SetDataObject(object)"/>
+        /// </summary>
+        /// <param name="text">Text to copy to the clipboard.</param>
+        /// <param name="process">Name of lcipboard process</param>
+        /// <returns>Returns a true/false value that indicates whether the operation succeeded.</returns>
+        public static bool Set(string text, out string process)
+        {
+            try
+            {
+                // The second argument keeps the data on the clipboard after the application exits.
+                Clipboard.SetDataObject(text, true);
+                process = null;
+                return true;
+            }
+            catch (Exception)
+            {
+                try
+                {
+                    // Asks for the handle of the window holding the clipboard open, to name the
+                    // process that blocks the copy.
+                    IntPtr processID = Interop.NativeMethods.GetOpenClipboardWindow();
+                    // A window handle is compared with process handles, so the lookup can return
+                    // null. The null-reference exception then lands in the inner catch, and
+                    // process comes back null.
+                    process = FindProcess(processID).ProcessName;
+                    return false;
+                }
+                catch { process = null; }
+                return false;
+            }
+        }
+
+        #region Private Methods
+        static Process FindProcess(IntPtr yourHandle)
+        {
+            Process[] processes = Process.GetProcesses();
+
+            foreach (Process process in processes)
+            {
+                // Reading Handle throws for processes that cannot be opened, which ends the whole
+                // search.
+                if (process.Handle == yourHandle)
+                    return process;
+            }
+
+            return null;
+        }
+        #endregion
+    }
+}
