@@ -6,6 +6,7 @@ using System.Linq;
 using Bootstrapper.Properties;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Microsoft.Win32;
+using ErrorEventArgs = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ErrorEventArgs;
 
 namespace Bootstrapper.Installer
 {
@@ -73,7 +74,7 @@ namespace Bootstrapper.Installer
 
         protected virtual void OnExecutePackageBegin(object sender, ExecutePackageBeginEventArgs e)
         {
-            CurrentActionName = string.Format(Strings.Installing, e.PackageId);
+            CurrentActionName = string.Format(Strings.Installing, e.PackageId, 0);
         }
 
         protected virtual void OnExecuteProgress(object sender, ExecuteProgressEventArgs e)

@@ -31,7 +31,6 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using UILib.Services.Commands;
 using UILib.Utils;
 using UILib.Utils.Interop;
 using VpnSDK;

@@ -286,7 +286,7 @@ namespace CyviNor.Controls
             // NotifyIcon.Text is limited to 63 characters, so longer text is cut to 62 characters
             // plus one suffix character.
             _winFormsNotifyIcon.Text = text.Length > 63
-                ? text.Substring(0, 62) + "â€¦"
+                ? text.Substring(0, 62) + "…"
                 : text;
         }
     }

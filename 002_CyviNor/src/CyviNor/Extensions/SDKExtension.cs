@@ -7,12 +7,12 @@ namespace CyviNor.Extensions
     public static class SDKExtension
     {
         /// <summary>
-        /// Looks up resource "ApiError_{key}", e.g. ApiError_Timeout for a Timeout key. The sdk
+        /// Looks up resource "ApiError{key}", e.g. ApiErrorTimeout for a Timeout key. The sdk
         /// instance is not used.
         /// </summary>
         public static string GetLocalizedApiError(this ISDKInternal sdk, ApiErrorType key)
         {
-            return ResourceHelper.GetLocalizedResource<string>($"ApiError_{key}");
+            return ResourceHelper.GetLocalizedResource<string>($"ApiError{key}");
         }
     }
 }

@@ -274,6 +274,15 @@ namespace CyviNor.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Starts CyviNor when you log on.
+        /// </summary>
+        internal static string AppStartupTask_Description {
+            get {
+                return ResourceManager.GetString("AppStartupTask_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Authentication failed.
         /// </summary>
         internal static string AuthenticationFailure {
@@ -1492,6 +1501,15 @@ namespace CyviNor.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Menu.
+        /// </summary>
+        internal static string Menu {
+            get {
+                return ResourceManager.GetString("Menu", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Minimize Application.
         /// </summary>
         internal static string MinimizeApplication {
@@ -2528,6 +2546,240 @@ namespace CyviNor.Properties {
         internal static string TimeConnected {
             get {
                 return ResourceManager.GetString("TimeConnected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to CyviNor.
+        /// </summary>
+        internal static string Title {
+            get {
+                return ResourceManager.GetString("Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Drop Connected City.
+        /// </summary>
+        internal static string TrackDropConnectedCity {
+            get {
+                return ResourceManager.GetString("TrackDropConnectedCity", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Drop Connected Country.
+        /// </summary>
+        internal static string TrackDropConnectedCountry {
+            get {
+                return ResourceManager.GetString("TrackDropConnectedCountry", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Drop Connected Protocol.
+        /// </summary>
+        internal static string TrackDropConnectedProtocol {
+            get {
+                return ResourceManager.GetString("TrackDropConnectedProtocol", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Drop Connected Server.
+        /// </summary>
+        internal static string TrackDropConnectedServer {
+            get {
+                return ResourceManager.GetString("TrackDropConnectedServer", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Drop Connected Server Details.
+        /// </summary>
+        internal static string TrackDropConnectedServerDetails {
+            get {
+                return ResourceManager.GetString("TrackDropConnectedServerDetails", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Drop Connection.
+        /// </summary>
+        internal static string TrackDropConnection {
+            get {
+                return ResourceManager.GetString("TrackDropConnection", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Drop Time Connected.
+        /// </summary>
+        internal static string TrackDropTimeConnected {
+            get {
+                return ResourceManager.GetString("TrackDropTimeConnected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Auto Reconnect.
+        /// </summary>
+        internal static string TrackingAutoReconnect {
+            get {
+                return ResourceManager.GetString("TrackingAutoReconnect", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Cancel Connection.
+        /// </summary>
+        internal static string TrackingCancelConnection {
+            get {
+                return ResourceManager.GetString("TrackingCancelConnection", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Connect.
+        /// </summary>
+        internal static string TrackingConnect {
+            get {
+                return ResourceManager.GetString("TrackingConnect", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Connect Error.
+        /// </summary>
+        internal static string TrackingConnectError {
+            get {
+                return ResourceManager.GetString("TrackingConnectError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Connect Location.
+        /// </summary>
+        internal static string TrackingConnectLocation {
+            get {
+                return ResourceManager.GetString("TrackingConnectLocation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Connect Protocol.
+        /// </summary>
+        internal static string TrackingConnectProtocol {
+            get {
+                return ResourceManager.GetString("TrackingConnectProtocol", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Disconnect From.
+        /// </summary>
+        internal static string TrackingDisconnectFrom {
+            get {
+                return ResourceManager.GetString("TrackingDisconnectFrom", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Disconnect With Source.
+        /// </summary>
+        internal static string TrackingDisconnectWithSource {
+            get {
+                return ResourceManager.GetString("TrackingDisconnectWithSource", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DNS Leak Protection.
+        /// </summary>
+        internal static string TrackingDNSLeakProtection {
+            get {
+                return ResourceManager.GetString("TrackingDNSLeakProtection", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Email Not Verified Shown.
+        /// </summary>
+        internal static string TrackingEmailNotVerifiedShown {
+            get {
+                return ResourceManager.GetString("TrackingEmailNotVerifiedShown", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to From.
+        /// </summary>
+        internal static string TrackingFrom {
+            get {
+                return ResourceManager.GetString("TrackingFrom", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to IPv6 Leak Protection.
+        /// </summary>
+        internal static string TrackingIPv6LeakProtection {
+            get {
+                return ResourceManager.GetString("TrackingIPv6LeakProtection", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Kill Switch.
+        /// </summary>
+        internal static string TrackingKillSwitch {
+            get {
+                return ResourceManager.GetString("TrackingKillSwitch", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Local Adapters.
+        /// </summary>
+        internal static string TrackingLocalAdapters {
+            get {
+                return ResourceManager.GetString("TrackingLocalAdapters", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No Active Subscription Shown.
+        /// </summary>
+        internal static string TrackingNoActiveSubscriptionShown {
+            get {
+                return ResourceManager.GetString("TrackingNoActiveSubscriptionShown", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OpenVPN Protocol.
+        /// </summary>
+        internal static string TrackingOpenVPNProtocol {
+            get {
+                return ResourceManager.GetString("TrackingOpenVPNProtocol", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Port.
+        /// </summary>
+        internal static string TrackingPort {
+            get {
+                return ResourceManager.GetString("TrackingPort", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Scramble.
+        /// </summary>
+        internal static string TrackingScramble {
+            get {
+                return ResourceManager.GetString("TrackingScramble", resourceCulture);
             }
         }
         

@@ -10,7 +10,6 @@ using CyviNor.Constants;
 using CyviNor.Enums;
 using CyviNor.Extensions;
 using CyviNor.Helpers;
-using CyviNor.Interfaces;
 using CyviNor.Settings;
 using CyviNor.Settings.Converters;
 using Microsoft.Extensions.Logging;

@@ -1,11 +1,9 @@
 using CyviNor.Controls;
 using CyviNor.Enums;
 using CyviNor.Events;
-using CyviNor.Models;
 using CyviNor.Modules.Login.Views;
 using CyviNor.Modules.Main.ViewModels;
 using CyviNor.Modules.Main.Views;
-using CyviNor.Modules.Servers.Views;
 using CyviNor.Properties;
 using CyviNor.ViewModels.Services;
 using CyviNor.Services;
@@ -29,6 +27,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using UILib.Utils;
+using Guard = UILib.Utils.Guard;
 using VpnSDK;
 using VpnSDK.Enums;
 using VpnSDK.Extensions;
@@ -78,7 +77,7 @@ namespace CyviNor.ViewModels
         public DelegateCommand ShowServersCommand => _showServersCommand ?? (_showServersCommand = new DelegateCommand(OnShowServersCommand));
         public DelegateCommand QuitApplicationCommand => _quitApplicationCommand ?? (_quitApplicationCommand = new DelegateCommand(OnQuitApplication));
         public DelegateCommand CloseWindowCommand => _closeWindowCommand ?? (_closeWindowCommand = new DelegateCommand(OnCloseWindow));
-        public DelegateCommand<KeyboardShortcutType?> GestureCommand => _gestureCommand ?? (_gestureCommand = new DelegateCommand<KeyboardShortcutType?>(LaunchGestureCommand, GestureIsExecutable));
+        public DelegateCommand<KeyboardShortcutType?> KeyboardShortcutCommand => _gestureCommand ?? (_gestureCommand = new DelegateCommand<KeyboardShortcutType?>(LaunchGestureCommand, GestureIsExecutable));
         public DelegateCommand ShowFastConnectViewCommand => _showFastConnectViewCommand ?? (_showFastConnectViewCommand = new DelegateCommand(OnShowFastConnectViewCommand));
         public DelegateCommand ShowWindowCommand => _showWindowCommand ?? (_showWindowCommand = new DelegateCommand(ShowWindow));
         public DelegateCommand ConnectionInfoCloseCommand => _closeConnectionInfoCommand ?? (_closeConnectionInfoCommand = new DelegateCommand(OnConnectionInfoCloseCommand));
@@ -408,9 +407,9 @@ namespace CyviNor.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         void OnPropertyChanged(object? s, PropertyChangedEventArgs e)
         {
-            // Only a change to LaunchPath refreshes the second title. Other settings changes are
+            // Only a change to the launch-at-startup setting refreshes the second title. Other settings changes are
             // ignored.
-            if (e.PropertyName == nameof(SettingsManager.LaunchPath))
+            if (e.PropertyName == nameof(SettingsManager.Settings.StartAppOnWindowsStartup))
             {
                 RefreshSecondTitle();
             }

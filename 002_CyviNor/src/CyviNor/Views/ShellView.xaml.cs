@@ -24,8 +24,8 @@ namespace CyviNor.Views
             InitializeComponent();
             this.SourceInitialized += ShellView_SourceInitialized;
             WindowExtension.InitKeyboardShortcuts(this);
-            // Alt+F4 runs the CloseApplication command rather than the default window close.
-            WindowExtension.AddInputBinding(this, Key.F4, ModifierKeys.Alt, "CloseApplication", null);
+            // Alt+F4 runs the CloseWindowCommand rather than the default window close.
+            WindowExtension.AddInputBinding(this, Key.F4, ModifierKeys.Alt, "CloseWindowCommand", null);
             this.SizeChanged += ShellView_SizeChanged;
         }
 
@@ -102,6 +102,20 @@ namespace CyviNor.Views
         {
             // This needs the window handle, which first exists at SourceInitialized.
             WindowHelper.AdjustSizeOnMaximizedWindowState(Application.Current.MainWindow);
+            HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(WndProc);
+        }
+
+        /// <summary>
+        /// Tray icon: a left click opens the fast-connect view, a right click its menu.
+        /// </summary>
+        private void TrayIcon_MouseLeftClick(object sender, RoutedEventArgs e)
+        {
+            (DataContext as CyviNor.ViewModels.ShellViewModel)?.ShowFastConnectViewCommand.Execute();
+        }
+
+        private void TrayIcon_MouseRightClick(object sender, RoutedEventArgs e)
+        {
+            TrayIcon.ContextMenu.IsOpen = true;
         }
     }
 }

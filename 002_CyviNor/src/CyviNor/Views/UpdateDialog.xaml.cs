@@ -55,7 +55,7 @@ namespace CyviNor.Views
                     }
 
                     UpdateDescriptionTxt.Text = isCriticalUpdate
-                        ? Properties.Strings.UpdaterWindowDescriptionCritical
+                        ? string.Format(CultureInfo.InvariantCulture, Properties.Strings.UpdaterWindowDescriptionCritical, CurrentItem.AppVersionInstalled, CurrentItem.Version)
                         : Properties.Strings.UpdaterWindowDescriptionNormal;
 
                     RemindLaterBtn.IsEnabled = !isCriticalUpdate;

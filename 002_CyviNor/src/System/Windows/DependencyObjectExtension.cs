@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using CyviNor.Resources.Styles.Controls;
 using CyviNor.Resources.Controls;
 using System.Windows.Media.Animation;
 

@@ -10,6 +10,8 @@ namespace UILib.Converters
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BooleanInverseConverter()
         {
+            TrueValue = false;
+            FalseValue = true;
         }
     }
 }

@@ -1,6 +1,7 @@
 using CyviNor.Enums;
 using CyviNor.Services;
 using System;
+using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;

@@ -34,8 +34,7 @@ namespace CyviNor.Modules.Account
             AccountView accountView = containerProvider.Resolve<AccountView>();
             var style = Application.Current.Resources["AccountIconStyle"] as Style;
 
-            // Name is a localization key, not display text; the shell is expected to resolve it.
-            ModuleRegistration settingsRegistration = new ModuleRegistration { Id = ScreenType.Account, Name = "CyviNor:Strings:account.title", View = accountView, IconStyle = style };
+            ModuleRegistration settingsRegistration = new ModuleRegistration { Id = ScreenType.Account, Name = Properties.Strings.Account, View = accountView, IconStyle = style };
             // Publishing happens after the view is resolved, so subscribers receive a ready view
             // instance.
             Aggregator.GetEvent<ModuleRegistrationEvent>().Publish(settingsRegistration);

@@ -21,6 +21,7 @@ using Prism.Events;
 using Prism.Mvvm;
 using Prism.Services.Dialogs;
 using UILib.Utils;
+using Guard = UILib.Utils.Guard;
 using VpnSDK.Enums;
 using VpnSDK.Extensions;
 using ButtonResult = Prism.Services.Dialogs.ButtonResult;
@@ -204,7 +205,7 @@ namespace CyviNor.ViewModels.Services
           case DriverInstallResult.Failed:
             _logger.LogError("Silently Install/Update Tap Drivers - FAILED");
             _dialogService.ShowMessageBox(Strings.TapInstaller,
-              Strings.TapDriverFail);
+              string.Format(Strings.TapDriverFail, string.Empty));
             break;
         }
       }
@@ -673,7 +674,7 @@ namespace CyviNor.ViewModels.Services
           _logger.LogError(ex, "General exception during the connection attempt");
 
           Crashes.TrackError(ex);
-          _dialogService.ShowMessageBox(Strings.VPNConnectionFailedTitle, ex is VpnSDK.VPNAuthenticationException ? Strings.AuthenticationFailure : Strings.GeneralError);
+          _dialogService.ShowMessageBox(Strings.VPNConnectionFailedTitle, ex is VpnSDK.VPNAuthenticationException ? Strings.AuthenticationFailure : string.Format(Strings.GeneralError, ex.Message));
         }
       }
       finally

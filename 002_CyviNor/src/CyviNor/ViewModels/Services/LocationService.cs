@@ -6,7 +6,6 @@ using System.Net.NetworkInformation;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using CyviNor.Events;
-using CyviNor.Interfaces.Services;
 using CyviNor.Services;
 using CyviNor.Settings;
 using Microsoft.AppCenter.Analytics;

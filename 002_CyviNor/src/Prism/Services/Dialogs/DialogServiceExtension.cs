@@ -8,6 +8,8 @@ using CyviNor.Services.Dialogs.Dtos;
 using CyviNor.Enums;
 using CyviNor.Services.Dialogs;
 using UILib.Utils;
+using CyviNor.Constants;
+using Guard = UILib.Utils.Guard;
 
 namespace Prism.Services.Dialogs
 {

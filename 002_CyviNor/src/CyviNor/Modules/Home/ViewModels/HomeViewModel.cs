@@ -20,9 +20,9 @@ using VpnSDK;
 using VpnSDK.DTO;
 using VpnSDK.Extensions;
 using VpnSDK.Interfaces;
-using Enums = VpnSDK.Enums;
 
 namespace CyviNor.Modules.Home.ViewModels {
+    using Enums = VpnSDK.Enums;
     public class HomeViewModel : BindableBase {
         readonly MapTileLayer _darkMapLayer;
 

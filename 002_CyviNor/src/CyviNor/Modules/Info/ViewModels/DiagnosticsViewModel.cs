@@ -1,6 +1,5 @@
 using CyviNor.Enums;
 using CyviNor.Events;
-using CyviNor.Interfaces.Application;
 using CyviNor.Dtos;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.Extensions.Logging;

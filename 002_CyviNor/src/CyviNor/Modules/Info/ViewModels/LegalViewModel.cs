@@ -42,7 +42,7 @@ namespace CyviNor.Modules.Info.ViewModels
         /// The licence file name comes from localized resources and is resolved against the
         /// application base directory, so each language can ship its own file.
         /// </summary>
-        public string LicensesPath => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ResourceHelper.GetLocalizedResource<string>("LicenseFile"));
+        public string LicensesPath => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ResourceHelper.GetLocalizedResource<string>("LicensesFile"));
 
         public void GoToTermsOfService()
         {

@@ -12,7 +12,6 @@ using NetSparkleUpdater.Enums;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
-using UILib.Helpers;
 using UILib.Utils;
 using Application = System.Windows.Application;
 

@@ -9,6 +9,7 @@ using CyviNor.Dtos;
 using System.Windows;
 using UILib.Extensions;
 using UILib.Utils;
+using Guard = UILib.Utils.Guard;
 using VpnSDK;
 using VpnSDK.Enums;
 using CyviNor.Properties;
@@ -263,7 +264,7 @@ namespace CyviNor.Modules.Login.ViewModels
                 // For unexpected errors the state is forced back to LoggedOut so the sign-in form
                 // returns and login can be retried.
                 State = AuthenticationStatus.LoggedOut;
-                LoginError = Strings.GeneralError;
+                LoginError = string.Format(Strings.GeneralError, ex.Message);
                 _logger.LogInformation(ex, ex.Message);
             }
             finally

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using VpnSDK;
 using VpnSDK.Enums;
 using VpnSDK.Interfaces;
-using strings = UILib.Localization.Strings;
 
 namespace CyviNor.Modules.Main.ViewModels
 {
@@ -66,7 +65,7 @@ namespace CyviNor.Modules.Main.ViewModels
 
         private void Locations_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName.Equals(nameof(LocationService.ItemThroughput)))
+            if (e.PropertyName.Equals(nameof(LocationService.MaxLoadValue)))
             {
                 if (sender is LocationService ls)
                 {

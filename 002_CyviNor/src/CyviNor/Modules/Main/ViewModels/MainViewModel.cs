@@ -15,6 +15,7 @@ using Prism.Events;
 using Prism.Mvvm;
 using Prism.Services.Dialogs;
 using UILib.Utils;
+using Guard = UILib.Utils.Guard;
 using VpnSDK;
 using VpnSDK.Enums;
 using VpnSDK.Interfaces;

@@ -51,7 +51,7 @@ namespace CyviNor.Modules.Main.Views
         #region Private methods
         private void Settings_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(CyviNorSettings.AppTheme))
+            if (e.PropertyName == nameof(CyviNor.Settings.AppSettings.Theme))
             {
                 // The brush is looked up again on a theme change so the pressed colour follows the
                 // new theme.

@@ -1,5 +1,4 @@
 using CyviNor.Common.Extensions;
-using CyviNor.Common.Localization;
 using CyviNor.Enums;
 using CyviNor.Properties;
 using CyviNor.Services;

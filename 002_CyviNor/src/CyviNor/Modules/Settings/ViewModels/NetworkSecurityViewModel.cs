@@ -10,6 +10,7 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Services.Dialogs;
 using UILib.Utils.Guard;
+using Guard = UILib.Utils.Guard;
 using VpnSDK;
 using VpnSDK.DTO;
 using VpnSDK.Enums;
@@ -230,9 +231,9 @@ public class NetworkSecurityViewModel : BindableBase, IDisposable
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void OnSettingsChanged(object s, PropertyChangedEventArgs e)
     {
-        // ForceWireguardOnUntrustedNetworks is not used in the description's current text, but the
+        // AutoConnectOnUntrusted is not used in the description's current text, but the
         // view is told to refresh it anyway.
-        if (e.PropertyName == nameof(AppSettings.ForceWireguardOnUntrustedNetworks))
+        if (e.PropertyName == nameof(SettingsManager.Settings.Network.AutoConnectOnUntrusted))
         {
             RaisePropertyChanged(nameof(ConnectionTrustLevelDescription));
         }
