@@ -22,7 +22,7 @@ namespace Prism.Modularity
     /// <summary>
     /// Module types in the order they were added; they are initialised in that order.
     /// </summary>
-    public class ModuleCatalog : IModuleCatalog
+    internal class ModuleCatalog : IModuleCatalog
     {
         private readonly List<Type> _modules = new List<Type>();
 

@@ -491,7 +491,7 @@ namespace CyviNor.ViewModels.Services
                     // Countries are searched first, then cities, then the servers under the
                     // cities. An Id shared across levels therefore resolves to the broadest match.
                     var closest = Countries
-                        .Select(c => c)
+                        .Select(c => (ILocationComponent)c)
                         .Concat(Cities)
                         .Concat(Cities.SelectMany(c => c.Children))
                         .FirstOrDefault(loc => loc.Id.Equals(connection, StringComparison.OrdinalIgnoreCase) || loc.CountryCode.Equals(connection, StringComparison.OrdinalIgnoreCase));
