@@ -4,8 +4,20 @@ using CyviNor.Modules.Info;
 using CyviNor.Modules.Locations;
 using CyviNor.Modules.Login;
 using CyviNor.Modules.Main;
+using CyviNor.Common.Utils;
+using CyviNor.Controls;
+using CyviNor.Enums;
+using CyviNor.Helpers;
+using CyviNor.Modules.Login.ViewModels;
+using CyviNor.Modules.Login.Views;
+using CyviNor.Modules.Main.ViewModels;
+using CyviNor.Modules.Main.Views;
 using CyviNor.Modules.Settings;
+using CyviNor.Properties;
 using CyviNor.Services;
+using CyviNor.Services.Dialogs.ViewModels;
+using CyviNor.Services.Dialogs.Views;
+using CyviNor.ViewModels.Services;
 using CyviNor.Views;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
@@ -24,6 +36,7 @@ using Serilog.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reactive.Subjects;
@@ -31,9 +44,11 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using UILib;
 using UILib.Utils;
 using UILib.Utils.Interop;
 using VpnSDK;
+using WPFLocalizeExtension.Engine;
 using VpnSDK.Interfaces;
 using DeviceId;
 using DeviceId.Encoders;
@@ -52,7 +67,7 @@ namespace CyviNor
 
         private static Mutex _mutex;
         private ILoggerProvider _loggerProvider;
-        private ILogger _logger;
+        private Microsoft.Extensions.Logging.ILogger _logger;
         private AppSettingsManager _appSettingsManager;
         private String[] _apiUrls;
 
@@ -170,6 +185,61 @@ namespace CyviNor
         {
             Dispose(true);
             GC.SuppressFinalize(this);
+        }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            // The saved theme and language are applied before the shell is built: MainView reads
+            // theme resources in its constructor. App.xaml merges the dark theme.
+            var settings = _appSettingsManager.Settings;
+            if (settings.Theme != ThemeColor.Dark)
+            {
+                ResourceHelper.ReplaceResource(new Uri(string.Format(UILibResources.StyleDictionary_Pattern, ThemeColor.Dark)),
+                    new Uri(string.Format(UILibResources.StyleDictionary_Pattern, settings.Theme)));
+            }
+            if (!string.IsNullOrEmpty(settings.Culture))
+            {
+                var culture = new CultureInfo(settings.Culture);
+                Strings.Culture = culture;
+                CultureInfo.CurrentUICulture = culture;
+                CultureInfo.CurrentCulture = culture;
+                LocalizeDictionary.Instance.Culture = culture;
+            }
+            base.OnStartup(e);
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // The objects App builds itself are handed to the container as they are.
+            containerRegistry.RegisterInstance<ILoggerProvider>(_loggerProvider);
+            containerRegistry.RegisterInstance<AppSettingsManager>(_appSettingsManager);
+            containerRegistry.RegisterInstance<IAppSettingsManager>(_appSettingsManager);
+            _sdk = SDKFactory.Create(_apiUrls, OpenVpnConfig);
+            containerRegistry.RegisterInstance<ISDKInternal>(_sdk);
+
+            // One shared instance each, so every screen sees the same lists and connection.
+            containerRegistry.RegisterSingleton<LocationService>();
+            containerRegistry.RegisterSingleton<ConnectionService>();
+
+            // The shell resolves these while it is built, before any module registers its types.
+            containerRegistry.RegisterSingleton<MainView>();
+            containerRegistry.RegisterSingleton<MainViewModel>();
+            containerRegistry.RegisterSingleton<LoginView>();
+            containerRegistry.RegisterSingleton<LoginViewModel>();
+            containerRegistry.Register<NotAuthorisedView>();
+            containerRegistry.Register<InProgressView>();
+
+            containerRegistry.RegisterDialogWindow<DialogWindow>();
+            containerRegistry.RegisterDialog<DialogView, DialogViewModel>("MainDialog");
+
+            // The updater is built last: its UI factory resolves the dialog service and the event
+            // aggregator from the container.
+            _sparkleUpdater = new SparkleUpdater(_appSettingsManager.Settings.BetaOptIn ? SparkleBetaFeedURL : SparkleStableFeedURL,
+                new Ed25519Checker(NetSparkleUpdater.Enums.SecurityMode.Unsafe), Assembly.GetExecutingAssembly().Location, new SparkleUIFactory())
+            {
+                LogWriter = new NetSparkleLoggerWrapper(_loggerProvider.CreateLogger("NetSparkle"))
+            };
+            containerRegistry.RegisterInstance(_sparkleUpdater);
         }
 
         protected override void InitializeShell(Window shell)

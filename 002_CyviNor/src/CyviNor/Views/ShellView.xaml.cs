@@ -115,6 +115,8 @@ namespace CyviNor.Views
 
         private void TrayIcon_MouseRightClick(object sender, RoutedEventArgs e)
         {
+            // Opened by hand, the menu has no placement target to take the DataContext from.
+            TrayIcon.ContextMenu.DataContext = DataContext;
             TrayIcon.ContextMenu.IsOpen = true;
         }
     }

@@ -119,7 +119,7 @@ namespace CyviNor.ViewModels.Services
       // compares by country, but this check compares the exact component.
       if (!(SDK.IsConnected && SDK.ActiveConnectionInformation.LocationComponent == p.LocationComponent))
         await Connect(CyviNor.Enums.ConnectActionType.Map, p.LocationComponent);
-    }, p => !SDK.IsConnecting && !SDK.IsDisconnecting && (!SDK.IsConnected || !(p.LocationComponent.CountryCode == SDK.ActiveConnectionInformation.LocationComponent.CountryCode))));
+    }, p => !SDK.IsConnecting && !SDK.IsDisconnecting && (!SDK.IsConnected || !(p?.LocationComponent.CountryCode == SDK.ActiveConnectionInformation.LocationComponent.CountryCode))));
 
     public DelegateCommand GestureConnectCommand => _gestureConnectCommand ?? (_gestureConnectCommand = new DelegateCommand(async () => await Connect(CyviNor.Enums.ConnectActionType.KeyboardShortcut), () => CanConnect(false)));
 
