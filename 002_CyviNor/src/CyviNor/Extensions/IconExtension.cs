@@ -19,9 +19,9 @@ namespace CyviNor.Extensions
                 return null;
             }
 
-            // Relies on the image's ToString yielding an application-relative path starting with
-            // "/", appended after the pack authority.
-            var uri = new Uri($"pack://application:,,,{imageSource}");
+            // The image's ToString is an application-relative path starting with "/", or, for an
+            // image loaded from a resource dictionary, already the full pack URI.
+            var uri = new Uri(imageSource.ToString(), UriKind.RelativeOrAbsolute);
             StreamResourceInfo streamResourcesInfo = Application.GetResourceStream(uri);
 
             // A missing resource is reported with the image path rather than returned as null.

@@ -1,10 +1,13 @@
+using CyviNor.Behaviors;
 using CyviNor.Controls;
 using CyviNor.Dtos;
 using CyviNor.Modules.Locations.ViewModels;
+using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using VpnSDK.Interfaces;
@@ -96,6 +99,54 @@ namespace CyviNor.Modules.Locations.Views
             // Stops the double-click on the inner grid from travelling further through the preview
             // route.
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// Pings the servers of a city when its row details open.
+        /// </summary>
+        private void LocationsList_RowDetailsVisibilityChanged(object sender, DataGridRowDetailsEventArgs e)
+        {
+            if (e.Row.DetailsVisibility == Visibility.Visible)
+            {
+                (DataContext as LocationsViewModel)?.ExpansionCmd.Execute(e.Row.Item as ILocationComponent);
+            }
+        }
+
+        /// <summary>
+        /// Re-applies the sort order saved in the settings.
+        /// </summary>
+        private void LocationsList_Loaded(object sender, RoutedEventArgs e)
+        {
+            var settings = (DataContext as LocationsViewModel)?.AppSettings;
+            var column = LocationsList.Columns.FirstOrDefault(c => c.SortMemberPath == settings?.LocationsOrderBy);
+            if (column != null)
+            {
+                ApplySort(column, settings!.LocationsOrderDirection);
+            }
+        }
+
+        /// <summary>
+        /// Sorts through the project's sorters instead of the grid's own, flipping the direction,
+        /// and saves the choice.
+        /// </summary>
+        private void LocationsList_Sorting(object sender, DataGridSortingEventArgs e)
+        {
+            e.Handled = true;
+            var direction = e.Column.SortDirection == ListSortDirection.Ascending ? ListSortDirection.Descending : ListSortDirection.Ascending;
+            ApplySort(e.Column, direction);
+            (DataContext as LocationsViewModel)?.SaveSortInformation(e.Column.SortMemberPath, direction);
+        }
+
+        private void ApplySort(DataGridColumn column, ListSortDirection direction)
+        {
+            ICustomSorter sorter = column.SortMemberPath switch { "Load" => new LoadSorter(), "Favorites" => FavoriteSorter, _ => new CountrySorter() };
+            sorter.SortDirection = direction;
+            foreach (var c in LocationsList.Columns)
+            {
+                c.SortDirection = null;
+            }
+            column.SortDirection = direction;
+            ((ListCollectionView)CollectionViewSource.GetDefaultView(LocationsList.ItemsSource)).CustomSort = sorter;
         }
     }
 }

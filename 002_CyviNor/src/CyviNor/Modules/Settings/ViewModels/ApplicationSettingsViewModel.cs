@@ -306,10 +306,12 @@ namespace CyviNor.Modules.Settings.ViewModels
 			_telemetryAcceptance                   = SettingsManager.Settings.IsAnalyticsEnabled;
 			_closeStyle                            = SettingsManager.Settings.CloseStyle;
 			SettingsManager.Settings.PropertyChanged += Settings_PropertyChanged;
-			// The language list is rebuilt whenever the localization engine's culture set changes;
-			// until then Languages stays null.
+			// The language list is built from the cultures already loaded and rebuilt, as a new list
+			// the view sees as changed, whenever the localization engine's culture set changes.
+			RepopulateLanguages();
 			LocalizeDictionary.Instance.MergedAvailableCultures.CollectionChanged += (s, e) =>
 			{
+				_languages = null;
 				RepopulateLanguages();
 				RaisePropertyChanged(nameof(Languages));
 			};

@@ -231,9 +231,9 @@ public class NetworkSecurityViewModel : BindableBase, IDisposable
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void OnSettingsChanged(object s, PropertyChangedEventArgs e)
     {
-        // AutoConnectOnUntrusted is not used in the description's current text, but the
-        // view is told to refresh it anyway.
-        if (e.PropertyName == nameof(SettingsManager.Settings.Network.AutoConnectOnUntrusted))
+        // The description is built from the localised strings, so a language change refreshes
+        // it.
+        if (e.PropertyName == nameof(SettingsManager.Settings.Culture))
         {
             RaisePropertyChanged(nameof(ConnectionTrustLevelDescription));
         }
