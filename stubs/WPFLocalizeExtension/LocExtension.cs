@@ -1,12 +1,34 @@
-// Stand-in for WPFLocalizeExtension's LocExtension: the static lookups of a localized value by key.
+// Stand-in for WPFLocalizeExtension's LocExtension: the {lex:Loc Key} markup and the static lookups of a localized value by key.
+using System;
 using System.Windows;
 using System.Windows.Data;
+using System.Windows.Markup;
 using WPFLocalizeExtension.Engine;
+
+[assembly: XmlnsDefinition("http://wpflocalizeextension.codeplex.com", "WPFLocalizeExtension.Extensions")]
+[assembly: XmlnsPrefix("http://wpflocalizeextension.codeplex.com", "lex")]
 
 namespace WPFLocalizeExtension.Extensions
 {
-    public class LocExtension
+    public class LocExtension : MarkupExtension
     {
+        public LocExtension()
+        {
+        }
+
+        public LocExtension(string key)
+        {
+            Key = key;
+        }
+
+        public string Key { get; set; }
+
+        /// <summary>
+        /// Binds the target to the value under <see cref="Key"/>, so it follows culture changes.
+        /// </summary>
+        public override object ProvideValue(IServiceProvider serviceProvider) =>
+            new Binding("[" + Key + "]") { Source = LocalizeDictionary.Instance, Mode = BindingMode.OneWay }.ProvideValue(serviceProvider);
+
         /// <summary>
         /// The value under <paramref name="key"/> for <see cref="LocalizeDictionary.SpecificCulture"/>,
         /// passed through <paramref name="converter"/> when given; default(T) when missing or not a T.

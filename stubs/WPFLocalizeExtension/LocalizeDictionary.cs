@@ -61,6 +61,7 @@ namespace WPFLocalizeExtension.Engine
                 _culture = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Culture)));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SpecificCulture)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Item[]"));
             }
         }
 
@@ -84,6 +85,9 @@ namespace WPFLocalizeExtension.Engine
                 }
             }
         }
+
+        /// <summary>The value under <paramref name="key"/> for the current culture; what {lex:Loc} binds to.</summary>
+        public object this[string key] => GetLocalizedObject(key);
 
         /// <summary>The value stored under <paramref name="key"/> for the current culture, or null when there is none.</summary>
         internal object GetLocalizedObject(string key)

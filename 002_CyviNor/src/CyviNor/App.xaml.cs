@@ -220,6 +220,7 @@ namespace CyviNor
             // One shared instance each, so every screen sees the same lists and connection.
             containerRegistry.RegisterSingleton<LocationService>();
             containerRegistry.RegisterSingleton<ConnectionService>();
+            containerRegistry.RegisterSingleton<NarratorService>();
 
             // The shell resolves these while it is built, before any module registers its types.
             containerRegistry.RegisterSingleton<MainView>();

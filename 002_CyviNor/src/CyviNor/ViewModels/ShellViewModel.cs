@@ -69,6 +69,7 @@ namespace CyviNor.ViewModels
         private readonly ConnectionService _connectionService;
         private ISDKInternal _sdk;
         private FastConnectView? _fastConnectView;
+        private readonly NarratorService _narratorService;
         #endregion
 
         bool _isFastConnectViewHidden = true;
@@ -91,7 +92,7 @@ namespace CyviNor.ViewModels
         public bool IsAuthenticated { get => _isAuthenticated; set => SetProperty(ref _isAuthenticated, value); }
 
         public AppSettingsManager SettingsManager => _appSettingsManager;
-        public string? ConnectionStatus { get => _connectionStatusText; set => SetProperty(ref _connectionStatusText, value, nameof(ConnectionStatus)); }
+        public string? ConnectionStatus { get => _connectionStatusText; set { if (SetProperty(ref _connectionStatusText, value, nameof(ConnectionStatus)) && SettingsManager.Settings.IsSpeechActive) _narratorService.RaiseStatusTextUpdateForNarrator(value!); } }
         public LocationService LocationService => _locationService;
         public ConnectionService ConnectionService => _connectionService;
         public ISDKInternal SDK { get => _sdk; set => _sdk = value; }
@@ -118,7 +119,8 @@ namespace CyviNor.ViewModels
             IDialogService dialogs,
             IEventAggregator eventAggregator,
             AppSettingsManager settingsManager,
-            NetSparkleUpdater.SparkleUpdater sparkleUpdater)
+            NetSparkleUpdater.SparkleUpdater sparkleUpdater,
+            NarratorService narratorService)
         {
             Guard.Requires.NotNull(locationService, nameof(locationService));
             Guard.Requires.NotNull(connectionService, nameof(connectionService));
@@ -140,6 +142,7 @@ namespace CyviNor.ViewModels
             _loginView = loginView;
             _mainView = mainView;
             _sparkleUpdater = sparkleUpdater;
+            _narratorService = narratorService;
 
             _title = Strings.Title;
 

@@ -2,6 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
+using CyviNor.ViewModels.Services;
+using Prism.Ioc;
 using UILib.Extensions;
 using UILib.Utils;
 using UILib.Utils.Interop;
@@ -22,6 +24,8 @@ namespace CyviNor.Views
             this._defaultMinHeight = 600;
             this._defaultMinWidth = 800;
             InitializeComponent();
+            // The status texts the shell publishes for the narrator are announced through NarratorText.
+            (Application.Current as App)?.Container.Resolve<NarratorService>().InitNarrator(this, NarratorText);
             this.SourceInitialized += ShellView_SourceInitialized;
             WindowExtension.InitKeyboardShortcuts(this);
             // Alt+F4 runs the CloseWindowCommand rather than the default window close.
