@@ -208,6 +208,7 @@ namespace VpnSDK
             }
             catch
             {
+                ActiveConnectionInformation = null;
                 SetStatus(ConnectionStatus.Failed);
                 SetStatus(ConnectionStatus.Disconnected);
                 throw;
@@ -275,8 +276,8 @@ namespace VpnSDK
             {
                 return;
             }
-            ActiveConnectionInformation = null;
             SetStatus(ConnectionStatus.Failed);
+            ActiveConnectionInformation = null;
             SetStatus(ConnectionStatus.Disconnected);
         }
 
