@@ -5,7 +5,6 @@ namespace GeoCoordinatePortable
 {
     public class GeoCoordinate : IEquatable<GeoCoordinate>
     {
-        private const double EarthRadiusMetres = 6371008.8;
         private double _latitude = double.NaN;
         private double _longitude = double.NaN;
 
@@ -45,21 +44,6 @@ namespace GeoCoordinatePortable
                 }
                 _longitude = value;
             }
-        }
-
-        public bool IsUnknown => double.IsNaN(_latitude) || double.IsNaN(_longitude);
-
-        /// <summary>Great-circle (haversine) distance in metres.</summary>
-        public double GetDistanceTo(GeoCoordinate other)
-        {
-            if (other == null || IsUnknown || other.IsUnknown)
-            {
-                throw new ArgumentException("Both coordinates must be known.", nameof(other));
-            }
-            double lat1 = _latitude * Math.PI / 180.0, lat2 = other._latitude * Math.PI / 180.0;
-            double dLat = lat2 - lat1, dLon = (other._longitude - _longitude) * Math.PI / 180.0;
-            double h = Math.Pow(Math.Sin(dLat / 2), 2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Pow(Math.Sin(dLon / 2), 2);
-            return EarthRadiusMetres * 2 * Math.Atan2(Math.Sqrt(h), Math.Sqrt(1 - h));
         }
 
         public bool Equals(GeoCoordinate other) =>

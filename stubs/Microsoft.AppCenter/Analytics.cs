@@ -14,8 +14,6 @@ namespace Microsoft.AppCenter.Analytics
             return Task.CompletedTask;
         }
 
-        public static Task<bool> IsEnabledAsync() => Task.FromResult(_enabled);
-
         /// <summary>Accepted and dropped: the stand-in sends nothing.</summary>
         public static void TrackEvent(string name, IDictionary<string, string> properties = null)
         {

@@ -50,8 +50,6 @@ namespace Microsoft.AppCenter.Crashes
             return Task.CompletedTask;
         }
 
-        public static Task<bool> IsEnabledAsync() => Task.FromResult(_enabled);
-
         /// <summary>Accepted: there is never a pending report to release or drop.</summary>
         public static void NotifyUserConfirmation(UserConfirmation userConfirmation)
         {
