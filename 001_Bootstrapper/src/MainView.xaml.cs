@@ -1,4 +1,6 @@
+using System;
 using System.Windows;
+using System.Windows.Input;
 
 namespace Bootstrapper
 {
@@ -11,6 +13,9 @@ namespace Bootstrapper
         {
             InitializeComponent();
             DataContext = viewModel;
+            // Engine callbacks change the view model on Burn's engine thread, where WPF does not
+            // ask the commands again by itself.
+            viewModel.PropertyChanged += (sender, e) => Dispatcher.BeginInvoke(new Action(CommandManager.InvalidateRequerySuggested));
         }
     }
 }

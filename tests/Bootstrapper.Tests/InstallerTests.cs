@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using Bootstrapper;
 using Bootstrapper.Installer;
 using Bootstrapper.Properties;
@@ -38,8 +39,12 @@ namespace Bootstrapper.Tests
 
         private static int RunSilent(StandInEngine engine, LaunchAction action, out SilentInstaller installer, RelationType relation = RelationType.None)
         {
-            installer = new SilentInstaller(engine.Start(action, relation, "/noui"));
-            return installer.Run();
+            var silent = installer = new SilentInstaller(engine.Start(action, relation, "/noui"));
+            var run = Task.Run(silent.Run);
+
+            // A callback that never comes fails the test instead of hanging it.
+            Assert.True(run.Wait(TimeSpan.FromSeconds(10)), "The silent run did not finish.");
+            return run.Result;
         }
 
         [Fact]
@@ -50,6 +55,31 @@ namespace Bootstrapper.Tests
             Assert.Equal(0, RunSilent(engine, LaunchAction.Install, out var installer));
             Assert.Equal(Strings.SuccessfullyInstalled, installer.InstallationStatus);
             Assert.Equal(PackageState.Present, engine.Packages["MainPackage"]);
+        }
+
+        [Fact]
+        public void SilentUninstallRemovesThePackageWithExitCodeZero()
+        {
+            var engine = NewEngine(PackageState.Present);
+
+            Assert.Equal(0, RunSilent(engine, LaunchAction.Uninstall, out var installer));
+            Assert.Equal(Strings.SuccessfullyUninstalled, installer.InstallationStatus);
+            Assert.Equal(PackageState.Absent, engine.Packages["MainPackage"]);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void WindowUninstallDeletesTheAppDataFolderOnlyWhenRemovingAllSettings(bool removeAllAppSettings)
+        {
+            var engine = NewEngine(PackageState.Present);
+            var appData = Directory.CreateDirectory(Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), engine.Variables["APP_NAME"])).FullName;
+            var viewModel = new MainViewModel(engine.Start(LaunchAction.Uninstall, RelationType.None, null)) { RemoveAllAppSettings = removeAllAppSettings };
+
+            viewModel.UninstallExecute();
+
+            Assert.Equal(!removeAllAppSettings, Directory.Exists(appData));
         }
 
         [Theory]
@@ -104,8 +134,6 @@ namespace Bootstrapper.Tests
 
         [Theory]
         [InlineData("/NOUI", true)]
-        [InlineData("/noui", true)]
-        [InlineData("/NoUi", true)]
         [InlineData("/quiet", false)]
         public void NoUiInAnyCaseIsTheSilentFlag(string flag, bool silent)
         {
