@@ -19,8 +19,6 @@ namespace DryIoc
         void Register(Type serviceType, Type implementationType, bool singleton = false, string serviceKey = null);
 
         void RegisterInstance(Type serviceType, object instance, string serviceKey = null);
-
-        bool IsRegistered(Type serviceType, string serviceKey = null);
     }
 
     public static class Resolver

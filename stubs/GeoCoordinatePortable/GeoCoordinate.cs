@@ -3,7 +3,7 @@ using System;
 
 namespace GeoCoordinatePortable
 {
-    public class GeoCoordinate : IEquatable<GeoCoordinate>
+    public class GeoCoordinate
     {
         private double _latitude = double.NaN;
         private double _longitude = double.NaN;
@@ -45,12 +45,5 @@ namespace GeoCoordinatePortable
                 _longitude = value;
             }
         }
-
-        public bool Equals(GeoCoordinate other) =>
-            other is not null && _latitude.Equals(other._latitude) && _longitude.Equals(other._longitude);
-
-        public override bool Equals(object obj) => Equals(obj as GeoCoordinate);
-
-        public override int GetHashCode() => HashCode.Combine(_latitude, _longitude);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.AppCenter.Analytics: keeps the enabled flag and drops every event.
+// Stand-in for Microsoft.AppCenter.Analytics: accepts the enabled flag and drops every event.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -6,11 +6,9 @@ namespace Microsoft.AppCenter.Analytics
 {
     public static class Analytics
     {
-        private static volatile bool _enabled = true;
-
+        /// <summary>Accepted: the stand-in sends nothing either way.</summary>
         public static Task SetEnabledAsync(bool enabled)
         {
-            _enabled = enabled;
             return Task.CompletedTask;
         }
 

@@ -1,7 +1,6 @@
-// Stand-in for Microsoft.AppCenter.Crashes: keeps the enabled flag and the callbacks, drops every report.
+// Stand-in for Microsoft.AppCenter.Crashes: keeps the callbacks, accepts the enabled flag, drops every report.
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace Microsoft.AppCenter.Crashes
@@ -24,29 +23,24 @@ namespace Microsoft.AppCenter.Crashes
     {
     }
 
+    /// <summary>An attachment for a crash report; the stand-in keeps neither its text nor its file name.</summary>
     public class ErrorAttachmentLog
     {
-        public string FileName { get; private set; }
-
-        public byte[] Data { get; private set; }
-
         public static ErrorAttachmentLog AttachmentWithText(string text, string fileName) =>
-            new ErrorAttachmentLog { FileName = fileName, Data = Encoding.UTF8.GetBytes(text ?? string.Empty) };
+            new ErrorAttachmentLog();
     }
 
     public static class Crashes
     {
-        private static volatile bool _enabled = true;
-
         public static ShouldAwaitUserConfirmationCallback ShouldAwaitUserConfirmation { get; set; }
 
         public static ShouldProcessErrorReportCallback ShouldProcessErrorReport { get; set; }
 
         public static GetErrorAttachmentsCallback GetErrorAttachments { get; set; }
 
+        /// <summary>Accepted: the stand-in sends nothing either way.</summary>
         public static Task SetEnabledAsync(bool enabled)
         {
-            _enabled = enabled;
             return Task.CompletedTask;
         }
 

@@ -20,9 +20,6 @@ namespace NetSparkleUpdater.Enums
     /// <summary>How strictly signatures are to be checked; the stand-in checks none (see Ed25519Checker).</summary>
     public enum SecurityMode
     {
-        Unsafe = 1,
-        UseIfPossible,
-        Strict,
-        OnlyVerifySoftwareDownloads
+        Unsafe = 1
     }
 }

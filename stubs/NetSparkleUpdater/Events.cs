@@ -29,17 +29,11 @@ namespace NetSparkleUpdater.Events
 
     public class ItemDownloadProgressEventArgs : EventArgs
     {
-        public ItemDownloadProgressEventArgs(int progressPercentage, long bytesReceived, long totalBytesToReceive)
+        public ItemDownloadProgressEventArgs(int progressPercentage)
         {
             ProgressPercentage = progressPercentage;
-            BytesReceived = bytesReceived;
-            TotalBytesToReceive = totalBytesToReceive;
         }
 
         public int ProgressPercentage { get; }
-        public long BytesReceived { get; }
-
-        /// <summary>-1 when the server gives no length.</summary>
-        public long TotalBytesToReceive { get; }
     }
 }

@@ -67,6 +67,5 @@ namespace NetSparkleUpdater.Interfaces
 
     public interface ISignatureVerifier
     {
-        SecurityMode SecurityMode { get; }
     }
 }

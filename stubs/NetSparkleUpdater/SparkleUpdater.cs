@@ -20,7 +20,8 @@ namespace NetSparkleUpdater
     /// Checks the appcast at <see cref="AppCastUrl"/> (http(s) URL, file:// URL or file path) against the
     /// version of the reference assembly. UI calls are posted to the SynchronizationContext current when
     /// the updater was built, so build it on the UI thread. It contacts no address but the feed it is
-    /// given and the download link the feed names.
+    /// given and the download link the feed names. The environment variable NETSPARKLE_APPCAST_FILE,
+    /// when set, names a feed that is read instead of the one given (see appcast.xml beside this file).
     /// </summary>
     public class SparkleUpdater : IDisposable
     {
@@ -66,8 +67,8 @@ namespace NetSparkleUpdater
 
         /// <summary>
         /// Checks in the background every <paramref name="checkFrequency"/> and shows the update window when
-        /// a release is found. The first check runs at once when <paramref name="doInitialCheck"/> is set and
-        /// either <paramref name="forceInitialCheck"/> is set or the last check is older than the frequency.
+        /// a release is found. The first check runs at once when <paramref name="doInitialCheck"/> is set; the
+        /// stand-in keeps no last check time, so <paramref name="forceInitialCheck"/> changes nothing.
         /// Raises no check events. Does nothing while a loop already runs.
         /// </summary>
         public void StartLoop(bool doInitialCheck, bool forceInitialCheck, TimeSpan checkFrequency)
@@ -78,7 +79,7 @@ namespace NetSparkleUpdater
             }
             _isLoopRunning = true;
             CancellationTokenSource cancellation = _loopCancellation = new CancellationTokenSource();
-            bool check = doInitialCheck && (forceInitialCheck || DateTime.Now - Configuration.LastCheckTime >= checkFrequency);
+            bool check = doInitialCheck;
             Task.Run(async () =>
             {
                 try
@@ -188,14 +189,13 @@ namespace NetSparkleUpdater
         {
             try
             {
-                Uri appCastUri = ToUri(AppCastUrl);
+                Uri appCastUri = ToUri(Environment.GetEnvironmentVariable("NETSPARKLE_APPCAST_FILE") ?? AppCastUrl);
                 string xml = appCastUri.IsFile
                     ? await File.ReadAllTextAsync(appCastUri.LocalPath, token)
                     : await _httpClient.GetStringAsync(appCastUri, token);
                 Version installed = Normalize(File.Exists(_referenceAssembly) ? AssemblyName.GetAssemblyName(_referenceAssembly).Version : Assembly.GetEntryAssembly()?.GetName().Version);
                 List<AppCastItem> updates = XMLAppCast.Parse(xml, appCastUri, installed.ToString())
                     .Where(i => Normalize(Version.Parse(i.Version)) > installed).ToList();
-                Configuration.SetLastCheckTime(DateTime.Now);
                 LogWriter?.PrintMessage("Appcast {0}: installed {1}, {2} newer release(s)", AppCastUrl, installed, updates.Count);
                 if (updates.Count == 0)
                 {
@@ -352,7 +352,7 @@ namespace NetSparkleUpdater
                     if (total <= 0 || percent != lastPercent)
                     {
                         lastPercent = percent;
-                        ItemDownloadProgressEventArgs args = new ItemDownloadProgressEventArgs(percent, received, total);
+                        ItemDownloadProgressEventArgs args = new ItemDownloadProgressEventArgs(percent);
                         RunOnUIThread(() => window.OnDownloadProgressChanged(this, args));
                     }
                 }

@@ -3,5 +3,3 @@ using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.DryIoc")]
 [assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Mvvm")]
-[assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Services.Dialogs")]
-[assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Ioc")]

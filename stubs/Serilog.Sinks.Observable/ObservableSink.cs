@@ -12,15 +12,11 @@ namespace Serilog
     {
         /// <summary>Runs <paramref name="configureObservers"/> once, now, with the sink's observable.</summary>
         public static LoggerConfiguration Observers(this LoggerSinkConfiguration sinkConfiguration,
-            Action<IObservable<LogEvent>> configureObservers,
-            LogEventLevel restrictedToMinimumLevel = LevelAlias.Minimum,
-            LoggingLevelSwitch levelSwitch = null)
+            Action<IObservable<LogEvent>> configureObservers)
         {
-            if (sinkConfiguration == null) throw new ArgumentNullException(nameof(sinkConfiguration));
-            if (configureObservers == null) throw new ArgumentNullException(nameof(configureObservers));
             var sink = new ObservableSink();
             configureObservers(sink);
-            return sinkConfiguration.Sink(sink, restrictedToMinimumLevel, levelSwitch);
+            return sinkConfiguration.Sink(sink);
         }
     }
 }
@@ -29,22 +25,22 @@ namespace Serilog.Sinks.Observable
 {
     /// <summary>
     /// Each event goes to every observer on the logging thread; observer failures are gathered and
-    /// rethrown together. Disposing completes the observers.
+    /// rethrown together. Observers stay subscribed for the sink's lifetime.
     /// </summary>
-    public class ObservableSink : ILogEventSink, IObservable<LogEvent>, IDisposable
+    public class ObservableSink : ILogEventSink, IObservable<LogEvent>
     {
         private readonly object _sync = new object();
         private List<IObserver<LogEvent>> _observers = new List<IObserver<LogEvent>>();
 
+        /// <summary>Adds <paramref name="observer"/>; the returned subscription's Dispose does nothing.</summary>
         public IDisposable Subscribe(IObserver<LogEvent> observer)
         {
-            if (observer == null) throw new ArgumentNullException(nameof(observer));
             lock (_sync)
             {
                 // Copy on write, so Emit can walk its snapshot without holding the lock.
                 _observers = new List<IObserver<LogEvent>>(_observers) { observer };
             }
-            return new Unsubscriber(this, observer);
+            return NoSubscription.Instance;
         }
 
         public void Emit(LogEvent logEvent)
@@ -64,42 +60,14 @@ namespace Serilog.Sinks.Observable
             if (errors != null) throw new AggregateException(errors);
         }
 
-        public void Dispose()
+        /// <summary>What Subscribe returns: IObservable requires a subscription, and nothing disposes it.</summary>
+        private sealed class NoSubscription : IDisposable
         {
-            List<IObserver<LogEvent>> observers;
-            lock (_sync)
-            {
-                observers = _observers;
-                _observers = new List<IObserver<LogEvent>>();
-            }
-            foreach (var observer in observers)
-            {
-                observer.OnCompleted();
-            }
-        }
+            public static readonly NoSubscription Instance = new NoSubscription();
 
-        private void Unsubscribe(IObserver<LogEvent> observer)
-        {
-            lock (_sync)
+            public void Dispose()
             {
-                var observers = new List<IObserver<LogEvent>>(_observers);
-                observers.Remove(observer);
-                _observers = observers;
             }
-        }
-
-        private sealed class Unsubscriber : IDisposable
-        {
-            private readonly ObservableSink _sink;
-            private readonly IObserver<LogEvent> _observer;
-
-            public Unsubscriber(ObservableSink sink, IObserver<LogEvent> observer)
-            {
-                _sink = sink;
-                _observer = observer;
-            }
-
-            public void Dispose() => _sink.Unsubscribe(_observer);
         }
     }
 }

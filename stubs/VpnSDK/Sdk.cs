@@ -35,6 +35,7 @@ namespace VpnSDK
         private const int LoginDelay = 200;
         private const int ConnectDelay = 500;
         private const int DisconnectDelay = 200;
+        private const int UserLocationDelay = 1500;
 
         private static readonly IReadOnlyDictionary<NetworkConnectionType, bool> _availableProtocols = new Dictionary<NetworkConnectionType, bool>
         {
@@ -133,7 +134,8 @@ namespace VpnSDK
             _account = account;
             User = CreateUser(account);
             RaiseAuthenticationStatus(AuthenticationStatus.Authenticated);
-            Post(() => UserLocationStatusChanged?.Invoke(this, data.Location == null ? OperationStatus.Failed : OperationStatus.Succeeded, data.Location));
+            // The user's location is answered by a request of its own, after the screens have loaded.
+            _ = Task.Delay(UserLocationDelay).ContinueWith(_ => Post(() => UserLocationStatusChanged?.Invoke(this, data.Location == null ? OperationStatus.Failed : OperationStatus.Succeeded, data.Location)));
             _networking.Update(data, true);
         }
 

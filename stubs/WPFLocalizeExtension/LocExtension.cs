@@ -30,22 +30,17 @@ namespace WPFLocalizeExtension.Extensions
             new Binding("[" + Key + "]") { Source = LocalizeDictionary.Instance, Mode = BindingMode.OneWay }.ProvideValue(serviceProvider);
 
         /// <summary>
-        /// The value under <paramref name="key"/> for <see cref="LocalizeDictionary.SpecificCulture"/>,
-        /// passed through <paramref name="converter"/> when given; default(T) when missing or not a T.
+        /// The value under <paramref name="key"/> for <see cref="LocalizeDictionary.SpecificCulture"/>;
+        /// default(T) when missing or not a T.
         /// </summary>
-        public static T GetLocalizedValue<T>(string key, IValueConverter converter = null, object converterParameter = null)
-        {
-            var dictionary = LocalizeDictionary.Instance;
-            var value = dictionary.GetLocalizedObject(key);
-            if (converter != null)
-            {
-                value = converter.Convert(value, typeof(T), converterParameter, dictionary.SpecificCulture);
-            }
-            return value is T result ? result : default;
-        }
+        public static T GetLocalizedValue<T>(string key) =>
+            LocalizeDictionary.Instance.GetLocalizedObject(key) is T result ? result : default;
 
-        /// <summary>As above; <paramref name="target"/> is where the value is meant for, and does not change the lookup.</summary>
+        /// <summary>
+        /// As above; <paramref name="target"/> is where the value is meant for, and does not change the lookup.
+        /// <paramref name="converter"/> and <paramref name="converterParameter"/> are not applied; CyviNor passes null for both.
+        /// </summary>
         public static T GetLocalizedValue<T>(string key, DependencyObject target, IValueConverter converter = null, object converterParameter = null) =>
-            GetLocalizedValue<T>(key, converter, converterParameter);
+            GetLocalizedValue<T>(key);
     }
 }

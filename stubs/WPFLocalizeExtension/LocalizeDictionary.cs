@@ -14,9 +14,8 @@ using System.Windows.Threading;
 namespace WPFLocalizeExtension.Engine
 {
     /// <summary>
-    /// Looks keys up in the resx dictionaries of the application's assemblies. A key is
-    /// "Assembly:Dictionary:Key", "Dictionary:Key" or a bare "Key"; the missing parts default to the
-    /// entry assembly and the "Strings" dictionary (e.g. CyviNor.Properties.Strings).
+    /// Looks bare keys up in the entry assembly's "Strings" resx dictionary
+    /// (e.g. CyviNor.Properties.Strings).
     /// </summary>
     public sealed class LocalizeDictionary : DependencyObject, INotifyPropertyChanged
     {
@@ -33,11 +32,11 @@ namespace WPFLocalizeExtension.Engine
             // arrive through CollectionChanged.
             if (_dispatcher != null)
             {
-                _dispatcher.BeginInvoke(() => GetResourceManager(null, DefaultDictionary));
+                _dispatcher.BeginInvoke(() => GetResourceManager(DefaultDictionary));
             }
             else
             {
-                GetResourceManager(null, DefaultDictionary);
+                GetResourceManager(DefaultDictionary);
             }
         }
 
@@ -96,12 +95,9 @@ namespace WPFLocalizeExtension.Engine
             {
                 return null;
             }
-            var parts = key.Split(':');
-            string assembly = parts.Length > 2 ? parts[0] : null;
-            string dictionary = parts.Length > 1 ? parts[parts.Length - 2] : DefaultDictionary;
             try
             {
-                return GetResourceManager(assembly, dictionary)?.GetObject(parts[parts.Length - 1], SpecificCulture);
+                return GetResourceManager(DefaultDictionary)?.GetObject(key, SpecificCulture);
             }
             catch (MissingManifestResourceException)
             {
@@ -109,9 +105,9 @@ namespace WPFLocalizeExtension.Engine
             }
         }
 
-        private ResourceManager GetResourceManager(string assemblyName, string dictionary)
+        private ResourceManager GetResourceManager(string dictionary)
         {
-            var assembly = FindAssembly(assemblyName);
+            var assembly = Assembly.GetEntryAssembly();
             if (assembly == null)
             {
                 return null;
@@ -129,27 +125,6 @@ namespace WPFLocalizeExtension.Engine
                 AddCultures(assembly);
                 return new ResourceManager(resource.Substring(0, resource.Length - ".resources".Length), assembly);
             });
-        }
-
-        private static Assembly FindAssembly(string name)
-        {
-            if (string.IsNullOrEmpty(name))
-            {
-                return Assembly.GetEntryAssembly();
-            }
-            var loaded = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => string.Equals(a.GetName().Name, name, StringComparison.OrdinalIgnoreCase));
-            if (loaded != null)
-            {
-                return loaded;
-            }
-            try
-            {
-                return Assembly.Load(new AssemblyName(name));
-            }
-            catch (Exception ex) when (ex is IOException || ex is BadImageFormatException)
-            {
-                return null;
-            }
         }
 
         /// <summary>

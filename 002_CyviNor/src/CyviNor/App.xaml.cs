@@ -213,7 +213,6 @@ namespace CyviNor
             // The objects App builds itself are handed to the container as they are.
             containerRegistry.RegisterInstance<ILoggerProvider>(_loggerProvider);
             containerRegistry.RegisterInstance<AppSettingsManager>(_appSettingsManager);
-            containerRegistry.RegisterInstance<IAppSettingsManager>(_appSettingsManager);
             _sdk = SDKFactory.Create(_apiUrls, OpenVpnConfig);
             containerRegistry.RegisterInstance<ISDKInternal>(_sdk);
 
@@ -227,8 +226,6 @@ namespace CyviNor
             containerRegistry.RegisterSingleton<MainViewModel>();
             containerRegistry.RegisterSingleton<LoginView>();
             containerRegistry.RegisterSingleton<LoginViewModel>();
-            containerRegistry.Register<NotAuthorisedView>();
-            containerRegistry.Register<InProgressView>();
 
             containerRegistry.RegisterDialogWindow<DialogWindow>();
             containerRegistry.RegisterDialog<DialogView, DialogViewModel>("MainDialog");

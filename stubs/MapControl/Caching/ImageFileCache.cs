@@ -1,20 +1,11 @@
 // Stand-in for XAML Map Control's ImageFileCache: a tile image cache kept in a folder.
-using System;
-using System.IO;
-
 namespace MapControl.Caching
 {
     public class ImageFileCache
     {
+        /// <summary>Accepted; the stand-in downloads no tiles, so nothing is read from or written to <paramref name="directory"/>.</summary>
         public ImageFileCache(string directory)
         {
-            if (string.IsNullOrEmpty(directory))
-            {
-                throw new ArgumentException("The cache directory must be given.", nameof(directory));
-            }
-            RootDirectory = Path.GetFullPath(directory);
         }
-
-        public string RootDirectory { get; }
     }
 }

@@ -1,7 +1,6 @@
-// Stand-in for NetSparkleUpdater: the updater's saved state (skipped version, last check time), kept in a JSON file.
+// Stand-in for NetSparkleUpdater: the updater's saved state (the skipped version), kept in a JSON file.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 
@@ -11,17 +10,10 @@ namespace NetSparkleUpdater.Configurations
     {
         /// <summary>The version the user chose to skip; empty when none.</summary>
         public string LastVersionSkipped { get; protected set; } = string.Empty;
-        public DateTime LastCheckTime { get; protected set; } = DateTime.MinValue;
 
         public virtual void SetVersionToSkip(string version)
         {
             LastVersionSkipped = version ?? string.Empty;
-            Save();
-        }
-
-        public virtual void SetLastCheckTime(DateTime time)
-        {
-            LastCheckTime = time;
             Save();
         }
 
@@ -42,7 +34,6 @@ namespace NetSparkleUpdater.Configurations
                 {
                     Dictionary<string, string> data = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(_path));
                     LastVersionSkipped = data.GetValueOrDefault(nameof(LastVersionSkipped)) ?? string.Empty;
-                    LastCheckTime = DateTime.TryParse(data.GetValueOrDefault(nameof(LastCheckTime)), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTime time) ? time : DateTime.MinValue;
                 }
             }
             catch (Exception)
@@ -58,8 +49,7 @@ namespace NetSparkleUpdater.Configurations
                 Directory.CreateDirectory(Path.GetDirectoryName(_path));
                 File.WriteAllText(_path, JsonSerializer.Serialize(new Dictionary<string, string>
                 {
-                    [nameof(LastVersionSkipped)] = LastVersionSkipped,
-                    [nameof(LastCheckTime)] = LastCheckTime.ToString("o", CultureInfo.InvariantCulture)
+                    [nameof(LastVersionSkipped)] = LastVersionSkipped
                 }));
             }
             catch (Exception)

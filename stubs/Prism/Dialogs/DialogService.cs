@@ -23,17 +23,12 @@ namespace Prism.Services.Dialogs
             _containerProvider = containerProvider;
         }
 
-        public void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback)
-        {
-            ShowInternal(name, parameters, callback, false);
-        }
-
         public void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback)
         {
-            ShowInternal(name, parameters, callback, true);
+            ShowInternal(name, parameters, callback);
         }
 
-        private void ShowInternal(string name, IDialogParameters parameters, Action<IDialogResult> callback, bool isModal)
+        private void ShowInternal(string name, IDialogParameters parameters, Action<IDialogResult> callback)
         {
             IDialogWindow window = _containerProvider.Resolve<IDialogWindow>();
             if (_containerProvider.Resolve(typeof(object), name) is not FrameworkElement view)
@@ -46,11 +41,6 @@ namespace Prism.Services.Dialogs
                 throw new InvalidOperationException($"The view model of dialog '{name}' does not implement IDialogAware.");
             }
 
-            Style windowStyle = Dialog.GetWindowStyle(view);
-            if (windowStyle != null)
-            {
-                window.Style = windowStyle;
-            }
             window.Content = view;
             window.DataContext = dialogAware;
             window.Owner ??= Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
@@ -84,14 +74,7 @@ namespace Prism.Services.Dialogs
             window.Closed += closed;
 
             dialogAware.OnDialogOpened(parameters ?? new DialogParameters());
-            if (isModal)
-            {
-                window.ShowDialog();
-            }
-            else
-            {
-                window.Show();
-            }
+            window.ShowDialog();
         }
     }
 

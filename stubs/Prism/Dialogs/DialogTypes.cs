@@ -25,8 +25,7 @@ namespace Prism.Services.Dialogs
 
     /// <summary>
     /// Keys and values in the order added. GetValue returns the first value under the key,
-    /// converted to T (an enum from its name or number, else through IConvertible); a missing key
-    /// or a null value gives default(T).
+    /// converted to T (through IConvertible); a missing key or a null value gives default(T).
     /// </summary>
     public class DialogParameters : IDialogParameters
     {
@@ -60,10 +59,6 @@ namespace Prism.Services.Dialogs
             {
                 return typed;
             }
-            if (type.IsEnum)
-            {
-                return (T)(value is string name ? Enum.Parse(type, name) : Enum.ToObject(type, value));
-            }
             if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
             {
                 return (T)Convert.ChangeType(value, type, CultureInfo.CurrentCulture);
@@ -74,8 +69,6 @@ namespace Prism.Services.Dialogs
 
     public interface IDialogResult
     {
-        IDialogParameters Parameters { get; }
-
         ButtonResult Result { get; }
     }
 
@@ -85,17 +78,17 @@ namespace Prism.Services.Dialogs
         {
         }
 
-        public DialogResult(ButtonResult result) : this(result, new DialogParameters())
-        {
-        }
-
-        public DialogResult(ButtonResult result, IDialogParameters parameters)
+        public DialogResult(ButtonResult result)
         {
             Result = result;
-            Parameters = parameters;
         }
 
-        public IDialogParameters Parameters { get; }
+        /// <summary>
+        /// The parameters are not kept: nothing reads them back from a result.
+        /// </summary>
+        public DialogResult(ButtonResult result, IDialogParameters parameters) : this(result)
+        {
+        }
 
         public ButtonResult Result { get; }
     }
@@ -143,27 +136,6 @@ namespace Prism.Services.Dialogs
 
     public interface IDialogService
     {
-        void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback);
-
         void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback);
-    }
-
-    /// <summary>
-    /// Attached property on a dialog's content: the style given to the window that hosts it.
-    /// </summary>
-    public static class Dialog
-    {
-        public static readonly DependencyProperty WindowStyleProperty = DependencyProperty.RegisterAttached(
-            "WindowStyle", typeof(Style), typeof(Dialog), new PropertyMetadata(null));
-
-        public static Style GetWindowStyle(DependencyObject obj)
-        {
-            return (Style)obj.GetValue(WindowStyleProperty);
-        }
-
-        public static void SetWindowStyle(DependencyObject obj, Style value)
-        {
-            obj.SetValue(WindowStyleProperty, value);
-        }
     }
 }

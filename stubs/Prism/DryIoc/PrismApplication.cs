@@ -49,11 +49,6 @@ namespace Prism.DryIoc
             return this;
         }
 
-        public bool IsRegistered(Type type)
-        {
-            return Instance.IsRegistered(type);
-        }
-
         public object Resolve(Type type)
         {
             return Instance.Resolve(type);

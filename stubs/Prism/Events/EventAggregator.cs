@@ -8,8 +8,7 @@ namespace Prism.Events
     public enum ThreadOption
     {
         PublisherThread,
-        UIThread,
-        BackgroundThread
+        UIThread
     }
 
     public interface IEventAggregator
@@ -41,7 +40,7 @@ namespace Prism.Events
     }
 
     /// <summary>
-    /// Identifies one subscription, for Unsubscribe.
+    /// Identifies one subscription; Subscribe returns it.
     /// </summary>
     public sealed class SubscriptionToken
     {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace Prism.Events
 {
@@ -16,14 +15,6 @@ namespace Prism.Events
         private readonly List<Subscription> _subscriptions = new List<Subscription>();
 
         public SynchronizationContext SynchronizationContext { get; set; }
-
-        public void Unsubscribe(SubscriptionToken token)
-        {
-            lock (_subscriptions)
-            {
-                _subscriptions.RemoveAll(s => s.Token == token);
-            }
-        }
 
         protected SubscriptionToken InternalSubscribe(Delegate action, ThreadOption threadOption, bool keepSubscriberReferenceAlive)
         {
@@ -45,7 +36,7 @@ namespace Prism.Events
 
         /// <summary>
         /// Calls every live subscriber through the invoker: publisher-thread ones synchronously,
-        /// UI-thread ones always posted, background ones on the thread pool.
+        /// UI-thread ones always posted.
         /// </summary>
         protected void InternalPublish(Action<Delegate> invoker)
         {
@@ -68,9 +59,6 @@ namespace Prism.Events
                 {
                     case ThreadOption.UIThread:
                         SynchronizationContext.Post(_ => invoker(action), null);
-                        break;
-                    case ThreadOption.BackgroundThread:
-                        Task.Run(() => invoker(action));
                         break;
                     default:
                         invoker(action);

@@ -12,8 +12,6 @@ namespace Prism.Ioc
         IContainerRegistry RegisterSingleton(Type from, Type to);
 
         IContainerRegistry RegisterInstance(Type type, object instance);
-
-        bool IsRegistered(Type type);
     }
 
     public interface IContainerProvider
@@ -42,11 +40,6 @@ namespace Prism.Ioc
         public static IContainerRegistry RegisterSingleton<T>(this IContainerRegistry containerRegistry)
         {
             return containerRegistry.RegisterSingleton(typeof(T), typeof(T));
-        }
-
-        public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry containerRegistry) where TTo : TFrom
-        {
-            return containerRegistry.RegisterSingleton(typeof(TFrom), typeof(TTo));
         }
 
         public static IContainerRegistry RegisterInstance<T>(this IContainerRegistry containerRegistry, T instance)

@@ -92,7 +92,7 @@ namespace CyviNor.ViewModels
         public bool IsAuthenticated { get => _isAuthenticated; set => SetProperty(ref _isAuthenticated, value); }
 
         public AppSettingsManager SettingsManager => _appSettingsManager;
-        public string? ConnectionStatus { get => _connectionStatusText; set { if (SetProperty(ref _connectionStatusText, value, nameof(ConnectionStatus)) && SettingsManager.Settings.IsSpeechActive) _narratorService.RaiseStatusTextUpdateForNarrator(value!); } }
+        public string? ConnectionStatus { get => _connectionStatusText; set { if (SetProperty(ref _connectionStatusText, value, nameof(ConnectionStatus))) _narratorService.RaiseStatusTextUpdateForNarrator(value!); } }
         public LocationService LocationService => _locationService;
         public ConnectionService ConnectionService => _connectionService;
         public ISDKInternal SDK { get => _sdk; set => _sdk = value; }

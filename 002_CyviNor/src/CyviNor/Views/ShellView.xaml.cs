@@ -24,8 +24,8 @@ namespace CyviNor.Views
             this._defaultMinHeight = 600;
             this._defaultMinWidth = 800;
             InitializeComponent();
-            // The status texts the shell publishes for the narrator are announced through NarratorText.
-            (Application.Current as App)?.Container.Resolve<NarratorService>().InitNarrator(this, NarratorText);
+            // The status texts the shell publishes for the narrator are announced through a live region in LayoutRoot.
+            (Application.Current as App)?.Container.Resolve<NarratorService>().InitNarrator(LayoutRoot);
             this.SourceInitialized += ShellView_SourceInitialized;
             WindowExtension.InitKeyboardShortcuts(this);
             // Alt+F4 runs the CloseWindowCommand rather than the default window close.
@@ -98,7 +98,14 @@ namespace CyviNor.Views
                 }
             }
 
-            // Handled stays false, so every message also reaches the default processing.
+            // A system close (taskbar, thumbnail, Alt+Space) runs the CloseWindowCommand, as Alt+F4 does.
+            if (msg == NativeMethods.WM_SYSCOMMAND && (wParam.ToInt32() & 0xFFF0) == NativeMethods.SC_CLOSE)
+            {
+                (DataContext as CyviNor.ViewModels.ShellViewModel)?.CloseWindowCommand.Execute();
+                handled = true;
+            }
+
+            // Otherwise handled stays false, so the message also reaches the default processing.
             return IntPtr.Zero;
         }
 

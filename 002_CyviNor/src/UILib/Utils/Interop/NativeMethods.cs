@@ -10,8 +10,9 @@ namespace UILib.Utils.Interop
     internal static class NativeMethods
     {
         public const int WM_GETMINMAXINFO = 0x0024;
+        public const int WM_SYSCOMMAND = 0x0112;
+        public const int SC_CLOSE = 0xF060;
         public const int MONITOR_DEFAULTTONEAREST = 2;
-        public const int MONITORINFOF_PRIMARY = 1;
 
         /// <summary>
         /// Message a second instance broadcasts to bring the running one to the front. The name

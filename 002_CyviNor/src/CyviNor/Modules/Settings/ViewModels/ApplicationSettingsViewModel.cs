@@ -258,7 +258,7 @@ namespace CyviNor.Modules.Settings.ViewModels
 		public ApplicationSettingsViewModel(ISDKInternal sdk, AppSettingsManager settingsManager, ILoggerProvider loggerProvider)
 		{
 			_selectedCulture = "en";
-			_exePath         = Assembly.GetExecutingAssembly().Location;
+			_exePath         = Environment.ProcessPath;
 			_selectedTheme   = ThemeColor.Dark;
 
 			themeColors = new List<ThemeColor>
