@@ -105,31 +105,44 @@ namespace Bootstrapper.Tests
             Assert.Equal(Strings.RestartMachine, installer.InstallationStatus);
         }
 
-        [Fact]
-        public void UpgradeUninstallKeepsUserSettings()
+        [Theory]
+        [InlineData(0)]
+        [InlineData(unchecked((int)0x80070643))]
+        public void UpgradeUninstallKeepsUserSettingsAndQuitsWithTheApplyStatus(int applyStatus)
         {
             var engine = NewEngine(PackageState.Present);
+            engine.ApplyStatus = applyStatus;
             var mapCache = Directory.CreateDirectory(Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), engine.Variables["APP_NAME"], "MapCache")).FullName;
 
-            Assert.Equal(0, RunSilent(engine, LaunchAction.Uninstall, out _, RelationType.Upgrade));
-            Assert.Equal(PackageState.Absent, engine.Packages["MainPackage"]);
+            Assert.Equal(applyStatus, RunSilent(engine, LaunchAction.Uninstall, out _, RelationType.Upgrade));
+            Assert.Equal(applyStatus == 0 ? PackageState.Absent : PackageState.Present, engine.Packages["MainPackage"]);
             Assert.True(Directory.Exists(mapCache));
+            // The engine quits once the uninstall is applied, with its status, not 0 straight after planning.
+            Assert.Equal(applyStatus, engine.WaitForExit());
         }
 
         [Theory]
-        [InlineData("https://downloads.example.invalid/MainPackage.msi", Result.Download, null)]
-        [InlineData(null, Result.Retry, OriginalSource)]
-        public void MissingPayloadIsDownloadedOrRetriedFromOriginalSource(string downloadSource, Result expected, string localSource)
+        [InlineData("https://downloads.example.invalid/MainPackage.msi", true, Result.Download, false)]
+        [InlineData(null, true, Result.Retry, true)]
+        [InlineData(null, false, Result.None, false)]
+        public void MissingPayloadIsDownloadedOrRetriedBesideTheBundle(string downloadSource, bool besideBundle, Result expected, bool setsLocalSource)
         {
             var engine = NewEngine();
+            var bundleFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "bundle-" + Guid.NewGuid().ToString("N"))).FullName;
+            var payload = Path.Combine(bundleFolder, "MainPackage.msi");
+            if (besideBundle)
+            {
+                File.WriteAllText(payload, string.Empty);
+            }
+            engine.Variables["WixBundleOriginalSource"] = Path.Combine(bundleFolder, "Setup.exe");
             var application = engine.Start(LaunchAction.Install, RelationType.None, "/noui");
             new SilentInstaller(application);
 
             var result = ((IBootstrapperApplication)application).OnResolveSource("MainPackage", "MainPayload", "/missing/MainPackage.msi", downloadSource);
 
             Assert.Equal(expected, result);
-            Assert.Equal(localSource, engine.LocalSources.GetValueOrDefault("MainPackage/MainPayload"));
+            Assert.Equal(setsLocalSource ? payload : null, engine.LocalSources.GetValueOrDefault("MainPackage/MainPayload"));
         }
 
         [Theory]

@@ -61,14 +61,20 @@ namespace Bootstrapper.Installer
                     return;
                 }
 
-                // Points the package at the bundle's original launch location and asks the engine
-                // to retry the lookup there.
+                // Points the payload at its file name in the folder of the bundle's original launch
+                // location (WixBundleOriginalSource is the bundle file itself) and asks the engine to
+                // retry the lookup there. A file missing there too is left to the engine's default
+                // result, as a retry would ask again without end.
                 var originalSource = Bootstrapper.Engine.StringVariables["WixBundleOriginalSource"];
-                LogInfo($"Setting local source for {e.PackageOrContainerId} to '{originalSource}' (WixBundleOriginalSource)");
-                Bootstrapper.Engine.SetLocalSource(e.PackageOrContainerId, e.PayloadId, originalSource);
+                var localSource = Path.Combine(Path.GetDirectoryName(originalSource), Path.GetFileName(e.LocalSource));
+                if (File.Exists(localSource))
+                {
+                    LogInfo($"Setting local source for {e.PackageOrContainerId} to '{localSource}' (WixBundleOriginalSource)");
+                    Bootstrapper.Engine.SetLocalSource(e.PackageOrContainerId, e.PayloadId, localSource);
 
-                LogInfo($"Retry to resolve source for {e.PackageOrContainerId}");
-                e.Result = Result.Retry;
+                    LogInfo($"Retry to resolve source for {e.PackageOrContainerId}");
+                    e.Result = Result.Retry;
+                }
             }
         }
 
@@ -130,8 +136,7 @@ namespace Bootstrapper.Installer
 
         /// <summary>
         /// When this bundle is run as the uninstall step of an upgrade, the main package plans its
-        /// own removal with no UI. Quit is called straight after Plan, so it does not wait for the
-        /// plan to complete.
+        /// own removal with no UI. Quit waits for the apply to complete and passes on its status.
         /// </summary>
         protected virtual void OnDetectPackageComplete(object sender, DetectPackageCompleteEventArgs e)
         {
@@ -140,8 +145,8 @@ namespace Bootstrapper.Installer
                 && Bootstrapper.Command.Relation == RelationType.Upgrade)
             {
                 LogInfo("Invoking automatic plan for uninstall");
+                Bootstrapper.ApplyComplete += (s, args) => Bootstrapper.Engine.Quit(args.Status);
                 Bootstrapper.Engine.Plan(LaunchAction.Uninstall);
-                Bootstrapper.Engine.Quit(0);
             }
         }
 
@@ -245,7 +250,10 @@ namespace Bootstrapper.Installer
                         var tls12Key = hklm.OpenSubKey(key, true);
                         if (tls12Key == null) tls12Key = hklm.CreateSubKey(key);
 
-                        tls12Key.SetValue("DisabledByDefault", 0, RegistryValueKind.DWord);
+                        using (tls12Key)
+                        {
+                            tls12Key.SetValue("DisabledByDefault", 0, RegistryValueKind.DWord);
+                        }
                     }
                 }
             }
@@ -288,7 +296,7 @@ namespace Bootstrapper.Installer
                 }
                 catch (Exception exception)
                 {
-                    LogError(exception, $"Couldn't kill the running application {process.MainModule.FileName}. Error occurred:");
+                    LogError(exception, $"Couldn't kill the running application {appName} ({process.Id}). Error occurred:");
                 }
             }
         }

@@ -39,9 +39,9 @@ namespace UILibUtils
                 this.contentPresenter.HorizontalAlignment = HorizontalAlignment.Center;
             }
 
-            // Follows the adorned element's Visibility through a boolean converter, so the overlay
+            // Follows the adorned element's IsVisible through a boolean converter, so the overlay
             // disappears when the control is hidden.
-            this.SetBinding(VisibilityProperty, new Binding("Visibility") { Source = adornedElement, Converter = new BooleanToVisibilityConverter() });
+            this.SetBinding(VisibilityProperty, new Binding("IsVisible") { Source = adornedElement, Converter = new BooleanToVisibilityConverter() });
         }
 
         public object Watermark

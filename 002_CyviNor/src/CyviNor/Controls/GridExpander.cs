@@ -70,6 +70,9 @@ namespace CyviNor.Controls
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(GridExpander),
                 new FrameworkPropertyMetadata(typeof(GridExpander)));
+            // set up an event handler when the user tries to drag the splitter; a class handler
+            // is registered once for the type, not once per instance
+            EventManager.RegisterClassHandler(typeof(GridExpander), DragDeltaEvent, new DragDeltaEventHandler(OnDragDelta));
         }
 
         public GridExpander()
@@ -77,8 +80,6 @@ namespace CyviNor.Controls
             // Each collapse or restore animation lasts 200 ms when IsAnimated is true.
             _animationTimeMillis = 200;
             IsAnimated = false;
-            // set up an event handler when the user tries to drag the splitter
-            EventManager.RegisterClassHandler(typeof(GridExpander), DragDeltaEvent, new DragDeltaEventHandler(OnDragDelta));
         }
         public GridExpanderDirection Direction
         {
@@ -253,7 +254,7 @@ namespace CyviNor.Controls
             }
         }
 
-        private void OnDragDelta(object sender, DragDeltaEventArgs e)
+        private static void OnDragDelta(object sender, DragDeltaEventArgs e)
         {
             // Every drag is marked handled, so the base splitter never resizes the columns. Widths
             // change only through the arrow buttons and window resizes.

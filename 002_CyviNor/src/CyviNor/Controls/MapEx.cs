@@ -76,13 +76,13 @@ public class MapEx : MapBase
         viewBoundingBox.South -= viewBoundingBox.Height /
                                  MapProjection.GetRelativeScale(new Location(viewBoundingBox.South, 0)).Length;
 
-        // If the top passes 85, the overflow is shifted to the south edge so the height is kept.
-        // Example: North 90 and South 10 become 85 and 15.
+        // If the top passes 85, the box is shifted south by the overflow so the height is kept.
+        // Example: North 90 and South 10 become 85 and 5.
         if (viewBoundingBox.North > 85)
         {
             var dif = 85 - viewBoundingBox.North;
             viewBoundingBox.North = 85;
-            viewBoundingBox.South += Math.Abs(dif);
+            viewBoundingBox.South -= Math.Abs(dif);
         }
 
         if (viewBoundingBox.South < -60)

@@ -84,14 +84,16 @@ namespace CyviNor.Controls
             _winFormsNotifyIcon.MouseClick += OnMouseClick;
 
             // Starts with the icon associated with the executing assembly's file until Icon or
-            // IconSource replaces it.
+            // IconSource replaces it. The icon shown before, made for the tray alone, is released.
+            _winFormsNotifyIcon.Icon?.Dispose();
             _winFormsNotifyIcon.Icon =
                 Icon.ExtractAssociatedIcon(Assembly.GetExecutingAssembly().Location);
             // The tray icon is disposed on application exit so it does not stay in the
             // notification area.
             Application.Current.Exit += (obj, args) =>
             {
-                _winFormsNotifyIcon.Dispose();
+                // Dispose may already have released and cleared the shared icon.
+                _winFormsNotifyIcon?.Dispose();
             };
         }
         /// <summary>
@@ -141,8 +143,13 @@ namespace CyviNor.Controls
             {
                 _icon = value;
                 // Assigning before any constructor has run throws, because the static icon is
-                // still null.
+                // still null. The icon it replaces, made for the tray alone, is released.
+                var previous = _winFormsNotifyIcon.Icon;
                 _winFormsNotifyIcon.Icon = value;
+                if (previous != value)
+                {
+                    previous?.Dispose();
+                }
             }
         }
 

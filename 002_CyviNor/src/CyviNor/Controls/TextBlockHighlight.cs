@@ -28,19 +28,14 @@ public class TextBlockHighlight : TextBlock
         typeof( TextBlockHighlight ),
         new PropertyMetadata( string.Empty ) );
 
+    // Only changes to HighlightText rebuild the inlines. Changes to the markers or the brush
+    // take effect at the next text change. The change callback holds no reference to the
+    // control, so discarded controls can be collected.
     public static readonly DependencyProperty HighlightTextProperty = DependencyProperty.RegisterAttached(
         "HighlightText",
         typeof( string ),
         typeof( TextBlockHighlight ),
-        new PropertyMetadata( string.Empty ) );
-    
-    public TextBlockHighlight()
-    {
-        // Only changes to HighlightText rebuild the inlines. Changes to the markers or the brush
-        // take effect at the next text change.
-        var dp = DependencyPropertyDescriptor.FromProperty( HighlightTextProperty, typeof( TextBlockHighlight ) );
-        dp.AddValueChanged( this, Update );
-    }
+        new PropertyMetadata( string.Empty, ( d, e ) => ( d as TextBlockHighlight )?.Update( d, EventArgs.Empty ) ) );
 
     public Brush HighlightBrush
     {

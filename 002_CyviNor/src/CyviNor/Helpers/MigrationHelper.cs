@@ -150,6 +150,17 @@ namespace CyviNor.Helpers
 					{
 						val = (T)Enum.Parse(typeof(T), propertyNode.InnerText);
 					}
+					else if (typeof(T) == typeof(StringCollection))
+					{
+						// A string collection is stored as one <string> element per entry, as
+						// XmlSerializer writes it; its text as a whole cannot be converted.
+						var collection = new StringCollection();
+						foreach (XmlNode item in propertyNode.SelectNodes(".//string"))
+						{
+							collection.Add(item.InnerText);
+						}
+						val = (T)(object)collection;
+					}
 					else
 					{
 						// Invariant culture keeps numbers and booleans parsing the same on every

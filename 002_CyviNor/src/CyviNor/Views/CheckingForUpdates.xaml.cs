@@ -46,9 +46,10 @@ namespace CyviNor.Views
 
         private void CheckingForUpdatesWindow_Closing(object sender, CancelEventArgs e)
         {
-            // Raised from Closing, so it fires for any close, including the cancel button and the
-            // interface Close.
+            // Raised from Closing, so it fires for any close, including the cancel button, the
+            // interface Close and the title-bar close, which also clears the busy state here.
             UpdatesUIClosing?.Invoke(sender, new EventArgs());
+            ShellViewModel.SetShellBusyState(false);
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)

@@ -43,7 +43,7 @@ namespace CyviNor.Views
             double actualTop = this.Top;
             double actualLeft = this.Left;
             double actualBottom = actualTop + newSize.Height;
-            double actualRight = actualLeft + this.Width;
+            double actualRight = actualLeft + newSize.Width;
             // Get window's transform matrix to adjust for scaling
             var transformMatrix = WindowHelper.GetTransform(this);
             var topLeft = transformMatrix.Transform(new Point(actualLeft, actualTop));

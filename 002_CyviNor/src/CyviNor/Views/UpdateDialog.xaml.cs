@@ -68,8 +68,8 @@ namespace CyviNor.Views
                     var lightBackground = RemoveAlphaFromHex(Application.Current.FindResource("CyviNor_LightTheme_Bg").ToString());
                     description = string.Format(CultureInfo.InvariantCulture,
                         "<style>html,body{{color:{0};background-color:{1}}}</style> {2}",
-                        _appSettingsManager.Settings.Theme == ThemeColor.Dark ? lightBackground : darkBackground,
                         _appSettingsManager.Settings.Theme == ThemeColor.Dark ? darkText : lightText,
+                        _appSettingsManager.Settings.Theme == ThemeColor.Dark ? darkBackground : lightBackground,
                         combinedReleaseNotes);
                     Browser.NavigateToString(description);
                 }

@@ -28,9 +28,8 @@ namespace UILib.Utils
                     // Asks for the handle of the window holding the clipboard open, to name the
                     // process that blocks the copy.
                     IntPtr processID = Interop.NativeMethods.GetOpenClipboardWindow();
-                    // A window handle is compared with process handles, so the lookup can return
-                    // null. The null-reference exception then lands in the inner catch, and
-                    // process comes back null.
+                    // With no such window, or no process found for it, the null-reference
+                    // exception lands in the inner catch, and process comes back null.
                     process = FindProcess(processID).ProcessName;
                     return false;
                 }
@@ -42,13 +41,16 @@ namespace UILib.Utils
         #region Private Methods
         static Process FindProcess(IntPtr yourHandle)
         {
+            // The handle is a window's, so it is matched by the id of the process that owns the
+            // window; reading ids opens no process, so none that cannot be opened stops the search.
+            if (Interop.NativeMethods.GetWindowThreadProcessId(yourHandle, out uint processId) == 0)
+                return null;
+
             Process[] processes = Process.GetProcesses();
 
             foreach (Process process in processes)
             {
-                // Reading Handle throws for processes that cannot be opened, which ends the whole
-                // search.
-                if (process.Handle == yourHandle)
+                if (process.Id == processId)
                     return process;
             }
 

@@ -14,9 +14,9 @@ public class ExtendedImage : Image
     /// <summary>
     /// Each default brush is one instance shared by every control that has not set its own.
     /// </summary>
-    public static readonly DependencyProperty BrushProperty = DependencyProperty.RegisterAttached("Brush", typeof(SolidColorBrush), typeof(ExtendedImage), new(new SolidColorBrush(Colors.White)));
-    public static readonly DependencyProperty Brush2Property = DependencyProperty.RegisterAttached("Brush2", typeof(SolidColorBrush), typeof(ExtendedImage), new(new SolidColorBrush(Colors.White)));
-    public static readonly DependencyProperty Brush3Property = DependencyProperty.RegisterAttached("Brush3", typeof(SolidColorBrush), typeof(ExtendedImage), new(new SolidColorBrush(Colors.White)));
+    public static readonly DependencyProperty BrushProperty = DependencyProperty.RegisterAttached("Brush", typeof(SolidColorBrush), typeof(ExtendedImage), new(new SolidColorBrush(Colors.White), OnBrushChanged));
+    public static readonly DependencyProperty Brush2Property = DependencyProperty.RegisterAttached("Brush2", typeof(SolidColorBrush), typeof(ExtendedImage), new(new SolidColorBrush(Colors.White), OnBrushChanged));
+    public static readonly DependencyProperty Brush3Property = DependencyProperty.RegisterAttached("Brush3", typeof(SolidColorBrush), typeof(ExtendedImage), new(new SolidColorBrush(Colors.White), OnBrushChanged));
     public static readonly DependencyProperty ColorProperty = DependencyProperty.RegisterAttached("Color", typeof(Color), typeof(ExtendedImage), new(Colors.White));
     public static readonly DependencyProperty Color2Property = DependencyProperty.RegisterAttached("Color2", typeof(Color), typeof(ExtendedImage), new(Colors.White));
     public static readonly DependencyProperty Color3Property = DependencyProperty.RegisterAttached("Color3", typeof(Color), typeof(ExtendedImage), new(Colors.White));
@@ -29,8 +29,7 @@ public class ExtendedImage : Image
     public SolidColorBrush Brush
     {
         get => (SolidColorBrush)GetValue(BrushProperty);
-        // Color is written only here, so it follows Brush only when the brush is assigned through
-        // this property; a SetValue, style or binding on BrushProperty leaves Color unchanged.
+        // Color also follows a SetValue, style or binding on BrushProperty, through OnBrushChanged.
         set
         {
             SetValue(BrushProperty, value);
@@ -59,7 +58,7 @@ public class ExtendedImage : Image
     }
 
     /// <summary>
-    /// Read-only from outside; it holds the Color of the last brush assigned through Brush.
+    /// Read-only from outside; it holds the Color of the last brush assigned to Brush.
     /// </summary>
     public Color Color
     {
@@ -83,5 +82,18 @@ public class ExtendedImage : Image
     {
         get => GetValue(TextProperty) as string;
         set => SetValue(TextProperty, value);
+    }
+
+    /// <summary>
+    /// Keeps each colour with its brush however the brush is set, as WPF sets styles and bindings
+    /// without the CLR setters.
+    /// </summary>
+    private static void OnBrushChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        var colorProperty = e.Property == BrushProperty ? ColorProperty : e.Property == Brush2Property ? Color2Property : Color3Property;
+        if (e.NewValue is SolidColorBrush brush)
+        {
+            d.SetValue(colorProperty, brush.Color);
+        }
     }
 }

@@ -23,7 +23,7 @@ public class FixedSizeQueue<T> : IReadOnlyCollection<T>
 
         if (limit < 1)
         {
-            throw new ArgumentOutOfRangeException("Limit needs to be greater than zero.");
+            throw new ArgumentOutOfRangeException(nameof(limit), "Limit needs to be greater than zero.");
         }
 
         _limit = limit;

@@ -91,7 +91,7 @@ namespace CyviNor.Common.Utils
                 }
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { Insert(index, value); }
+            set { this[index] = (T) value!; }
         }
         public T this[int index]
         {
@@ -109,7 +109,25 @@ namespace CyviNor.Common.Utils
                 }
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { Insert(index, value); }
+            set
+            {
+                // The item at index is replaced, as in a list; an out-of-range index throws after
+                // the lock is released, and no event is raised.
+                T oldItem;
+                this._rwLocker.EnterWriteLock();
+                try
+                {
+                    oldItem = _items[index];
+                    _items[index] = value;
+                }
+                finally
+                {
+                    this._rwLocker.ExitWriteLock();
+                }
+
+                OnPropertyChanged("Item[]");
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value, oldItem, index));
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -365,19 +383,22 @@ namespace CyviNor.Common.Utils
             this._rwLocker.EnterWriteLock();
 
             int itemCount = _items.Count;
+            bool removed;
             try
             {
                 // Each entry removes only the first matching occurrence, and entries not present
                 // are skipped. Removing [a, a, c] from [a, b, a] leaves [b] and raises one Reset.
                 foreach (T item in itemsToRemove)
                     _items.Remove(item);
+                removed = itemCount > _items.Count;
             }
             finally
             {
                 this._rwLocker.ExitWriteLock();
             }
-            // Notifications are raised only if at least one item was removed.
-            if (itemCount > _items.Count)
+            // Notifications are raised only if at least one item was removed, as counted under
+            // the lock.
+            if (removed)
             {
                 OnPropertyChanged("Count");
                 OnPropertyChanged("Item[]");
@@ -531,26 +552,27 @@ namespace CyviNor.Common.Utils
         #region SimpleMonitor Class
 
         /// <summary>
-        /// Disposing it ends the busy span begun by Enter.
+        /// Disposing it ends the busy span begun by Enter. The count is kept per thread, so a
+        /// dispatch on one thread neither loses another thread's count nor shows as busy there.
         /// </summary>
         private class SimpleMonitor : IDisposable
         {
-            int _busyCount;
+            readonly ThreadLocal<int> _busyCount = new ThreadLocal<int>();
 
             public bool Busy
             {
                 [MethodImpl(MethodImplOptions.NoInlining)]
-                get { return _busyCount > 0; }
+                get { return _busyCount.Value > 0; }
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void Enter()
             {
-                _busyCount++;
+                _busyCount.Value++;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void Dispose()
             {
-                _busyCount--;
+                _busyCount.Value--;
             }
         }
 

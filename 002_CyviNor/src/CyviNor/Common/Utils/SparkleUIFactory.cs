@@ -174,6 +174,8 @@ namespace CyviNor.Common.Utils
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void ShowVersionIsSkippedByUserRequest(SparkleUpdater sparkle)
 		{
+			// Clears the busy state that was set when the check began.
+			ShellViewModel.SetShellBusyState(false);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -275,12 +275,13 @@ namespace CyviNor.ViewModels.Services
 
       _connecting = true;
 
-      // An existing connection is dropped first so the new location replaces it.
-      if (SDK.IsConnected)
-        await SDK.Disconnect();
-
       try
       {
+        // An existing connection is dropped first so the new location replaces it. It is inside
+        // the try, so a failed disconnect still releases the guard.
+        if (SDK.IsConnected)
+          await SDK.Disconnect();
+
         // An explicit location wins. Otherwise the last destination is reused, and best-available
         // is used only if none was ever set.
         if (location != null)

@@ -611,6 +611,10 @@ namespace CyviNor.ViewModels.Services
                         });
                     break;
                 default:
+                    // Polling stops as on Disconnected, so the next Connected starts afresh rather
+                    // than leaving these subscriptions running beside the new ones.
+                    _getVpnInterfaceDisposable?.Dispose();
+                    _bandwidthMonitorDisposable?.Dispose();
                     _connectionStartTime = DateTime.MaxValue;
                     TimeConnected = TimeSpan.MinValue;
                     DataDown = null;

@@ -56,14 +56,12 @@ namespace System.Collections.ObjectModel
             {
                 foreach (ResourceDictionary item in resource.MergedDictionaries)
                 {
-                    // Goes through FindIndexByUri for the deeper levels, so at depth two or more
-                    // the index refers to a grandchild's list while item is its parent. Reading
-                    // item.MergedDictionaries[index] then reads the wrong list.
-                    index = FindIndexByUri(item, uri, nested);
-                    if (index > -1)
+                    // Searches each level the same way, so parent is the dictionary whose own list
+                    // holds the match and index points into that list, at any depth.
+                    var found = FindResourceByUri(item, uri, out parent, out index, nested);
+                    if (found != null)
                     {
-                        parent = item;
-                        return item.MergedDictionaries[index];
+                        return found;
                     }
                 }
             }

@@ -183,8 +183,8 @@ namespace CyviNor.Modules.Account.ViewModels
         }
 
         /// <summary>
-        /// async void because it is a command handler; an exception thrown here is not caught by
-        /// callers.
+        /// async void because it is a command handler; no caller could catch an exception thrown
+        /// here, so a failed sign-out is caught below.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         async void Logout()
@@ -192,6 +192,7 @@ namespace CyviNor.Modules.Account.ViewModels
             try
             {
                 _loggingOut = true;
+                LogoutCommand.RaiseCanExecuteChanged();
                 // Stored credentials are cleared and saved before the SDK sign-out, so they are
                 // gone even if that call throws.
                 _settingsManager.Settings.User.Username = _settingsManager.Settings.User.Password = string.Empty;
@@ -208,11 +209,16 @@ namespace CyviNor.Modules.Account.ViewModels
                     { GoogleAnalyticsPropertyKey.LogOut_Action, LogOutActionType.AccountScreen.GetDescription() },
                 });
             }
+            catch (Exception)
+            {
+                // A failed sign-out leaves the screen to the SDK's own status events, and the
+                // command can be used again.
+            }
             finally
             {
-                // Reset even on failure so the command can be used again; CanExecuteChanged is not
-                // raised here.
+                // Reset even on failure so the command can be used again.
                 _loggingOut = false;
+                LogoutCommand.RaiseCanExecuteChanged();
             }
         }
     }

@@ -272,11 +272,13 @@ namespace CyviNor.Modules.Home.ViewModels {
 
         void SDK_UserLocationStatusChanged(object sender, Enums.OperationStatus status,
             NetworkGeolocation args) {
-            // Elapsed and SDK events can arrive off the UI thread, so IsLoading is set through the
-            // display thread.
+            // Elapsed and SDK events can arrive off the UI thread, so the map's centre and IsLoading
+            // are set through the display thread.
             if (args != null && _map != null) {
-                _map.Center = new MapControl.Location((double) args.Latitude, (double) args.Longitude);
-                UIHelper.RunOnDisplayThread(() => IsLoading = false);
+                UIHelper.RunOnDisplayThread(() => {
+                    _map.Center = new MapControl.Location((double) args.Latitude, (double) args.Longitude);
+                    IsLoading = false;
+                });
             }
         }
 

@@ -129,9 +129,13 @@ namespace CyviNor.Modules.Info.ViewModels
                 // is offered again; the saved value is put back when the check finishes.
                 string skipThisVersion = _sparkle.Configuration.LastVersionSkipped;
                 _sparkle.Configuration.SetVersionToSkip(string.Empty);
-                // This handler is added on every call and never removed, so each later check also
-                // reruns every earlier restore.
-                _sparkle.UpdateCheckFinished += (sender, status) => _sparkle.Configuration.SetVersionToSkip(skipThisVersion);
+                // The handler removes itself, so it restores the value once, after this check only.
+                void RestoreSkippedVersion(object sender, UpdateStatus status)
+                {
+                    _sparkle.UpdateCheckFinished -= RestoreSkippedVersion;
+                    _sparkle.Configuration.SetVersionToSkip(skipThisVersion);
+                }
+                _sparkle.UpdateCheckFinished += RestoreSkippedVersion;
 
                 UpdateInfo info = await _sparkle.CheckForUpdatesAtUserRequest(false);
                 // Only an available update is reported; no-update and error statuses send nothing.

@@ -101,7 +101,7 @@ namespace CyviNor.Modules.Main.ViewModels
                 // edges instead of a steep drop.
                 var npoints = points.Reverse<long>().Select((point, i) => new Point(windowX - incX * i, Math.Min(windowY - 10, point * scale)))
                     .Prepend(new Point(windowX + incX, maxVal)).Prepend(new Point(windowX + incX * 2, maxVal)).Prepend(new Point(windowX + incX * 3, -2))
-                    .Append(new Point(windowX - incX * count, minVal)).Append(new Point(windowX - incX * (count + 2), minVal)).Append(new Point(windowX - incX * (count + 3), -2)).ToArray();
+                    .Append(new Point(windowX - incX * count, minVal)).Append(new Point(windowX - incX * (count + 1), minVal)).Append(new Point(windowX - incX * (count + 2), -2)).ToArray();
 
                 var curvePoints = MakeCurvePoints(npoints, 0.5);
 

@@ -41,6 +41,7 @@ namespace CyviNor.Modules.Settings.ViewModels
 		private readonly AppSettingsManager           settingsManager;
 		private readonly List<ThemeColor>             themeColors;
 		private          ISDKInternal                 _sdk;
+		private          System.Threading.Tasks.Task  _startupTaskChange = System.Threading.Tasks.Task.CompletedTask;
 
 		public AppSettingsManager SettingsManager => settingsManager;
 
@@ -320,13 +321,14 @@ namespace CyviNor.Modules.Settings.ViewModels
 		private void AddStartupTask(bool startOnStartup)
 		{
 			// The task is built and registered on a pool thread so the Task Scheduler COM calls
-			// never block the UI; failures are only logged, so the checkbox can show true while no
+			// never block the UI, after the change asked for before it, so a quick off and on end
+			// in that order; failures are only logged, so the checkbox can show true while no
 			// task exists.
-			System.Threading.Tasks.Task.Run(() =>
+			_startupTaskChange = _startupTaskChange.ContinueWith(_ =>
 			{
 				try
 				{
-					var ts = new TaskService();
+					using var ts = new TaskService();
 
 					if (!startOnStartup)
 					{
@@ -371,7 +373,7 @@ namespace CyviNor.Modules.Settings.ViewModels
 				{
 					_logger.LogError(e, "Failed to create autostart task.");
 				}
-			});
+			}, System.Threading.Tasks.TaskScheduler.Default);
 		}
 
 		private void Settings_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -397,11 +399,11 @@ namespace CyviNor.Modules.Settings.ViewModels
 		{
 			System.Threading.Tasks.Task.Run(() =>
 			{
-				var ts = new TaskService();
+				using var ts = new TaskService();
 
 				try
 				{
-					var       st = ts.RootFolder.Tasks.FirstOrDefault(x => x.Name == "CyviNor.Startup");
+					using var st = ts.RootFolder.Tasks.FirstOrDefault(x => x.Name == "CyviNor.Startup");
 
 					if ((st != null) && !_startAppOnWindowsStartup)
 					{

@@ -35,8 +35,8 @@ namespace CyviNor.Modules.Settings.ViewModels
       var availableProtocols = SDK.AvailableProtocols.Where( x => x.Value ).Select( x => x.Key ).ToList();
 
       // If the saved protocol is not currently available, the first available one replaces it and
-      // is saved. First() throws when no protocol is available.
-      if( !availableProtocols.Any( x => x == settingsManager.Settings.Vpn.ConnectionProtocol ) )
+      // is saved. With no protocol available the saved one is kept.
+      if( availableProtocols.Count > 0 && !availableProtocols.Any( x => x == settingsManager.Settings.Vpn.ConnectionProtocol ) )
       {
         settingsManager.Settings.Vpn.ConnectionProtocol = availableProtocols.First();
         settingsManager.Save();

@@ -204,9 +204,16 @@ public class NetworkSecurityViewModel : BindableBase, IDisposable
             return;
         }
 
-        // The handlers on the SDK and the settings are not detached here, only the timer is
-        // released.
+        // The handlers on the SDK and the settings are detached, so they no longer keep this
+        // instance alive, and the timer is released.
         _isDisposed = true;
+
+        if (disposing)
+        {
+            SDK.Networking.TrustLevelChanged -= OnTrustLevelChanged;
+            SettingsManager.Settings.Network.PropertyChanged -= OnNetworkSettingsChanged;
+            SettingsManager.Settings.PropertyChanged -= OnSettingsChanged;
+        }
 
         _allowRescanWiFiNetworksTimer.Dispose();
     }

@@ -29,6 +29,7 @@ namespace CyviNor.Services.Dialogs.ViewModels
 		private TimeSpan _closeAfterPeriod;
 		private System.Windows.Threading.DispatcherTimer _backDispatcherTimer;
 		private ObservableCollection<DialogAction> _actionList;
+		private CancellationTokenRegistration _cancellationRegistration;
 
 		public event Action<IDialogResult> RequestClose;
 		public DelegateCommand<string> CloseDialogCommand { get; private set; }
@@ -98,6 +99,8 @@ namespace CyviNor.Services.Dialogs.ViewModels
 		public virtual void OnDialogClosed()
 		{
 			_backDispatcherTimer?.Stop();
+			// A token cancelled after the dialog has closed no longer closes it again.
+			_cancellationRegistration.Dispose();
 		}
 
 		public virtual void OnDialogOpened(IDialogParameters parameters)
@@ -133,7 +136,7 @@ namespace CyviNor.Services.Dialogs.ViewModels
 				CancellationToken = parameters?.GetValue<CancellationToken>(nameof(CancellationToken)) ?? default;
 				// Cancelling the token closes the dialog with an empty parameter, which maps to
 				// ButtonResult.None.
-				CancellationToken.Register(() => CloseDialog(string.Empty));
+				_cancellationRegistration = CancellationToken.Register(() => CloseDialog(string.Empty));
 
 				// The countdown starts at the whole period, so for 30 seconds the message first
 				// shows 30, then 29 after one tick.
@@ -173,10 +176,6 @@ namespace CyviNor.Services.Dialogs.ViewModels
 						result = ButtonResult.Cancel;
 						break;
 				}
-
-				// In this branch RequestClose is raised twice: here without parameters, then again
-				// below with them.
-				RaiseRequestClose(new DialogResult(result));
 			}
 			else if (!string.IsNullOrEmpty(parameter))
 			{
