@@ -527,6 +527,9 @@ namespace CyviNor.ViewModels.Services
             switch (current)
             {
                 case ConnectionStatus.Disconnected:
+                // Every other status (e.g. reconnecting) stops polling as well, so the next
+                // Connected starts afresh rather than beside subscriptions still running.
+                default:
                     _getVpnInterfaceDisposable?.Dispose();
                     _bandwidthMonitorDisposable?.Dispose();
                     // DateTime.MaxValue and TimeSpan.MinValue act as the "not connected" markers.
@@ -609,21 +612,6 @@ namespace CyviNor.ViewModels.Services
                                     });
                                 });
                         });
-                    break;
-                default:
-                    // Polling stops as on Disconnected, so the next Connected starts afresh rather
-                    // than leaving these subscriptions running beside the new ones.
-                    _getVpnInterfaceDisposable?.Dispose();
-                    _bandwidthMonitorDisposable?.Dispose();
-                    _connectionStartTime = DateTime.MaxValue;
-                    TimeConnected = TimeSpan.MinValue;
-                    DataDown = null;
-                    DataUp = null;
-                    ServerInfo = null;
-                    Protocol = null;
-                    DownloadValues.Clear();
-                    UploadValues.Clear();
-                    MaxLoadValue = 1;
                     break;
             }
         }
