@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -118,7 +117,6 @@ namespace Bootstrapper.Installer
 
             if (e.Status < 0)
             {
-                var ex = new Win32Exception(e.Status);
                 LogFileCreated = true;
                 InstallationStatus = Strings.OperationFailed;
                 return;
