@@ -36,7 +36,7 @@ namespace CyviNor.Controls{
 		public ClearTextBox(){
 			// Each instance handles the shared static command, so a clear button inside the
 			// template clears only its own box.
-			CommandBindings.Add(new CommandBinding(ClearTextBoxCommand, executed));
+			CommandBindings.Add(new CommandBinding(ClearTextBoxCommand, ClearTextBoxCommand_Executed));
 		}
 
 		public Brush ActiveBackground{
@@ -86,7 +86,7 @@ namespace CyviNor.Controls{
 			base.OnPreviewKeyUp(e);
 		}
 
-		private void executed(object s, ExecutedRoutedEventArgs e){
+		private void ClearTextBoxCommand_Executed(object s, ExecutedRoutedEventArgs e){
 			Clear();
 			// Set explicitly because Clear raises no key-up.
 			HasText = false;

@@ -178,7 +178,7 @@ namespace CyviNor.Controls
         protected override void OnInitialized(EventArgs e)
         {
             base.OnInitialized(e);
-            var w = Window.GetWindow(this) as Window;
+            var w = Window.GetWindow(this);
             if (w != null)
             {
                 // Resizing re-applies star widths with no animation, so a collapsed pane stays

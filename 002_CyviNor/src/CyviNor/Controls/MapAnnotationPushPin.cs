@@ -9,14 +9,14 @@ namespace CyviNor.Controls
 {
     public class MapAnnotationPushPin : BindableBase
     {
-        public MapAnnotationPushPin(ILocationComponent locationComponen, MapControl.Location coordinates, string annotationTitle, string toolTipTitle)
+        public MapAnnotationPushPin(ILocationComponent locationComponent, MapControl.Location coordinates, string annotationTitle, string toolTipTitle)
         {
             // Moves only the "JAX" pin 0.4 degrees west before storing it; Equals is
             // case-sensitive, and a null CityCode throws here.
-            if (locationComponen.CityCode.Equals("JAX"))
+            if (locationComponent.CityCode.Equals("JAX"))
                 coordinates.Longitude = coordinates.Longitude - 0.4;
 
-            LocationComponent = locationComponen;
+            LocationComponent = locationComponent;
             Coordinates = coordinates;
             AnnotationTitle = annotationTitle;
             ToolTipTitle = toolTipTitle;

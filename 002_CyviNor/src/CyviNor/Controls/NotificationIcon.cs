@@ -253,8 +253,8 @@ namespace CyviNor.Controls
             DependencyObject d,
             DependencyPropertyChangedEventArgs e)
         {
-            var obj = (NotificationIcon)d;
-            obj.OnIconSourcePropertyChanged(e);
+            var notificationIcon = (NotificationIcon)d;
+            notificationIcon.OnIconSourcePropertyChanged(e);
         }
 
         private void OnMouseClick(object sender, Forms.MouseEventArgs e)

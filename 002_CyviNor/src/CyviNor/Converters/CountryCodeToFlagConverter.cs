@@ -24,10 +24,8 @@ namespace CyviNor.Converters
             // Flag resources are keyed "CountryFlag" plus the code, e.g. CountryFlagFR. An unknown
             // code falls back to CountryFlagDEFAULT, and the result can still be null if that is
             // missing.
-            var uri = Application.Current.Resources[$"CountryFlag{code}"] as ImageSource
+            return Application.Current.Resources[$"CountryFlag{code}"] as ImageSource
                          ?? Application.Current.Resources["CountryFlagDEFAULT"] as ImageSource;
-
-            return uri;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

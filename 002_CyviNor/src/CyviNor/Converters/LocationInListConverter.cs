@@ -20,11 +20,9 @@ namespace CyviNor.Converters
                 return false;
             }
 
-            var locationArg = values[0];
+            var locationNames = values[0] as IEnumerable<string>;
 
-            var locationName = locationArg as IEnumerable<string>;
-
-            if (locationName != null)
+            if (locationNames != null)
             {
                 var location = values[1] as ILocationComponent;
 
@@ -33,7 +31,7 @@ namespace CyviNor.Converters
                     return false;
                 }
 
-                var name = locationName.FirstOrDefault(loc =>
+                var name = locationNames.FirstOrDefault(loc =>
                     loc.Equals(location.Id, StringComparison.OrdinalIgnoreCase) ||
                     loc.Equals(location.CountryCode, StringComparison.OrdinalIgnoreCase));
 
@@ -41,7 +39,7 @@ namespace CyviNor.Converters
                 // unlike the one above.
                 if (name == null && location is ILocationComposite compositeLocation)
                 {
-                    name = compositeLocation.Children.FirstOrDefault(child => locationName.Contains(child.Id))?.Id;
+                    name = compositeLocation.Children.FirstOrDefault(child => locationNames.Contains(child.Id))?.Id;
                 }
 
                 // An empty string in the list that matched an empty Id still counts as no match.

@@ -22,8 +22,8 @@ namespace CyviNor.Converters{
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture){
 			// False maps to Collapsed, never Hidden, so the round trip loses Hidden.
-			var visibile = (bool) value;
-			return visibile ? Visibility.Visible : Visibility.Collapsed;
+			var visible = (bool) value;
+			return visible ? Visibility.Visible : Visibility.Collapsed;
 		}
 
 		#endregion

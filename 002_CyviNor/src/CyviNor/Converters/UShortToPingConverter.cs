@@ -13,7 +13,7 @@ namespace CyviNor.Converters{
 			if (value is ushort?){
 				ushort? ping = value as ushort?;
 
-				if ((int?) ping == ushort.MaxValue){
+				if (ping == ushort.MaxValue){
 					return Strings.NoPing;
 				}
 
