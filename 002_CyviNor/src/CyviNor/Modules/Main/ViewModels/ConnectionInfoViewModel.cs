@@ -124,9 +124,9 @@ namespace CyviNor.Modules.Main.ViewModels
             // distance used for each control handle.
             var scale = tension / .5f * 0.15;
 
-            var points1 = new System.Collections.Generic.List<Point>();
+            var curvePoints = new System.Collections.Generic.List<Point>();
 
-            points1.Add(points[0]);
+            curvePoints.Add(points[0]);
 
             // Each span adds two control points and its end point, giving 1 + 3(n-1) points, which
             // matches the PolyBezierSegment format after the start point.
@@ -151,12 +151,12 @@ namespace CyviNor.Modules.Main.ViewModels
 
                 var p3 = new Point(pc.X - scale * dx, pc.Y - scale * dy);
 
-                points1.Add(p2);
-                points1.Add(p3);
-                points1.Add(p1);
+                curvePoints.Add(p2);
+                curvePoints.Add(p3);
+                curvePoints.Add(p1);
             }
 
-            return points1.ToArray();
+            return curvePoints.ToArray();
         }
 
         private PathGeometry MakeBezierPath(Point[] points)

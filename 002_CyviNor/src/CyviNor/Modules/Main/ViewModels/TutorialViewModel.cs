@@ -64,7 +64,7 @@ namespace CyviNor.Modules.Main.ViewModels
             IsVisibleBeginTutorial = _appSettings.Settings.User.ShowStartupTutorial;
             IsVisibleSlides = !_appSettings.Settings.User.ShowStartupTutorial;
 
-            _setFirstSlideToken = _aggregator?.GetEvent<TutorialSetFirstSlideEvent>().Subscribe(SetScreenEventHandler, ThreadOption.UIThread, true);
+            _setFirstSlideToken = _aggregator?.GetEvent<TutorialSetFirstSlideEvent>().Subscribe(SetFirstSlideEventHandler, ThreadOption.UIThread, true);
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace CyviNor.Modules.Main.ViewModels
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SetScreenEventHandler()
+        private void SetFirstSlideEventHandler()
         {
             CurrentSlide = TutorialSlides.Home;
         }

@@ -66,11 +66,11 @@ namespace CyviNor.Modules.Settings.ViewModels
 					var ld  = LocalizeDictionary.Instance;
 					// The resources, both thread cultures and the localization engine are all
 					// switched so bound text and formatting agree on the new language.
-					var ict = new CultureInfo(value);
-					Strings.Culture              = ict;
-					CultureInfo.CurrentUICulture = ict;
-					CultureInfo.CurrentCulture   = ict;
-					ld.Culture                   = ict;
+					var newCulture = new CultureInfo(value);
+					Strings.Culture              = newCulture;
+					CultureInfo.CurrentUICulture = newCulture;
+					CultureInfo.CurrentCulture   = newCulture;
+					ld.Culture                   = newCulture;
 
 					// The culture is stored but not saved here; it is persisted on the next Save
 					// made by another setting.
@@ -380,11 +380,9 @@ namespace CyviNor.Modules.Settings.ViewModels
 		{
 			switch (e.PropertyName)
 			{
-				case nameof(CloseStyle):
+				case nameof(SettingsManager.Settings.CloseStyle):
 					_closeStyle = SettingsManager.Settings.CloseStyle;
-					// The raised name equals nameof(CloseStyle), which refreshes this view model's
-					// binding after the setting changed elsewhere.
-					RaisePropertyChanged(nameof(SettingsManager.Settings.CloseStyle));
+					RaisePropertyChanged(nameof(CloseStyle));
 
 					break;
 			}
