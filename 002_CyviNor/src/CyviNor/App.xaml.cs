@@ -100,12 +100,12 @@ namespace CyviNor
                 .Enrich.FromLogContext()
                 .Enrich.WithExceptionDetails()
                 .Enrich.WithDemystifiedStackTraces()
-                .WriteTo.Observers(observerable => {
+                .WriteTo.Observers(observable => {
                     // Each event is pushed into LogSubject, which replays its last 100 events to
                     // late subscribers. Events carrying an exception are rebuilt with a
                     // demystified exception, and the timestamp, level, template and properties are
                     // copied unchanged.
-                    observerable.Subscribe(x => {
+                    observable.Subscribe(x => {
                         if (x.Exception != null)
                         {
                             x = new LogEvent(x.Timestamp, x.Level, x.Exception.Demystify(), x.MessageTemplate, x.Properties.Select(p=> new LogEventProperty(p.Key, p.Value)));
@@ -118,7 +118,7 @@ namespace CyviNor
                     });
                 })
                 .MinimumLevel.Information()
-                .WriteTo.File(Path.Combine(LogFilesFolder, LogFileName), LogEventLevel.Verbose, "[{Timestamp:HH:mm:ss}-{ThreadID}] {Level:u3} {Message:lj} <s:{SourceContext}>{NewLine}{Exception}",
+                .WriteTo.File(Path.Combine(LogFilesFolder, LogFileName), LogEventLevel.Verbose, CyviNor.Modules.Info.Resources.LogFileOutputTemplate,
                                         null, 2 * 1024 * 1024 /* 2mb */, null, false, false, null, RollingInterval.Infinite, true, 5)
                 .CreateLogger();
             // The null logger is taken to mean the static Log.Logger configured above, which is
@@ -127,7 +127,7 @@ namespace CyviNor
             _logger = _loggerProvider.CreateLogger("CyviNor");
 
             _logger.LogInformation("{AssemblyName} Version: {AppVersion} - {Now}", AssemblyName, Assembly.GetExecutingAssembly().GetName().Version, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff zzz"));
-            _logger.LogInformation("Microsoft OS Version: {AppHostPatchNumber}", DiagnosticsHelper.GetOperatingSystemVersion());
+            _logger.LogInformation("Microsoft OS Version: {OSVersion}", DiagnosticsHelper.GetOperatingSystemVersion());
             AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
             _appSettingsManager = AppSettingsManager.GetInstance(_loggerProvider.CreateLogger("AppSettingsManager"));
             if (Current != null)
@@ -173,7 +173,7 @@ namespace CyviNor
                             }
                 },
                 {"tls-client", null },
-                {"verb", new []{ string.Format("{0}", 3) } },
+                {"verb", new []{ "3" } },
                 {"dev-type", new[]{ "tun"} },
                 {"route-method", new[]{ "exe"} },
                 {"fast-io",null },

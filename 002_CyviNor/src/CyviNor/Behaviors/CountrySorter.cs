@@ -35,17 +35,17 @@ namespace CyviNor.Behaviors
 			{
 				return -1;
 			}
-			int num = -1;
+			int result = -1;
 			if (x is ILocationComponent locationComponent && y is ILocationComponent locationComponent2)
 			{
-				num = string.Compare(locationComponent.CountryName, locationComponent2.CountryName, StringComparison.OrdinalIgnoreCase);
-				num = ((num != 0) ? num : string.Compare(locationComponent.CityName, locationComponent2.CityName, StringComparison.OrdinalIgnoreCase));
+				result = string.Compare(locationComponent.CountryName, locationComponent2.CountryName, StringComparison.OrdinalIgnoreCase);
+				result = ((result != 0) ? result : string.Compare(locationComponent.CityName, locationComponent2.CityName, StringComparison.OrdinalIgnoreCase));
 			}
 			if (SortDirection != ListSortDirection.Descending)
 			{
-				return num;
+				return result;
 			}
-			return -num;
+			return -result;
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace CyviNor.Behaviors
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int Compare(object x, object y)
 		{
-			int num = -1;
+			int result = -1;
 			if (y is IBestAvailableLocationComponent)
 			{
 				return 1;
@@ -49,17 +49,17 @@ namespace CyviNor.Behaviors
 			}
 			if (x is ILocationComponent locationComponent && y is ILocationComponent locationComponent2)
 			{
-				bool num2 = Favorites.Any((string a) => a.Equals(locationComponent.Id, StringComparison.Ordinal));
-				bool value = Favorites.Any((string a) => a.Equals(locationComponent2.Id, StringComparison.Ordinal));
-				num = num2.CompareTo(value);
-				num = ((num != 0) ? num : string.Compare(locationComponent2.CountryName, locationComponent.CountryName, StringComparison.OrdinalIgnoreCase));
-				num = ((num != 0) ? num : string.Compare(locationComponent2.CityName, locationComponent.CityName, StringComparison.OrdinalIgnoreCase));
+				bool isXFavorite = Favorites.Any(a => a.Equals(locationComponent.Id, StringComparison.Ordinal));
+				bool isYFavorite = Favorites.Any(a => a.Equals(locationComponent2.Id, StringComparison.Ordinal));
+				result = isXFavorite.CompareTo(isYFavorite);
+				result = ((result != 0) ? result : string.Compare(locationComponent2.CountryName, locationComponent.CountryName, StringComparison.OrdinalIgnoreCase));
+				result = ((result != 0) ? result : string.Compare(locationComponent2.CityName, locationComponent.CityName, StringComparison.OrdinalIgnoreCase));
 			}
 			if (SortDirection != ListSortDirection.Descending)
 			{
-				return -num;
+				return -result;
 			}
-			return num;
+			return result;
 		}
 	}
 }

@@ -11,14 +11,14 @@ namespace CyviNor.Dtos
     public class ModuleRegistration : BindableBase
     {
         private bool _isSelected;
-        private ScreenType screens;
+        private ScreenType _id;
 
         public ScreenType Id
         {
-            get => screens;
+            get => _id;
             set
             {
-                this.SetProperty(ref screens, value);
+                this.SetProperty(ref _id, value);
                 // Name always follows Id, as the enum member name, but does not raise a change
                 // notification itself.
                 Name = value.ToString();

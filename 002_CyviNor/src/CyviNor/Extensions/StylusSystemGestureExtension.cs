@@ -12,9 +12,9 @@ namespace CyviNor.Extensions
         /// </summary>
         private static Point? _lastTapLocation;
         private static int _lastTimestamp;
-        public static bool IsDoubleTap(this StylusSystemGestureEventArgs e, IInputElement iInputElement)
+        public static bool IsDoubleTap(this StylusSystemGestureEventArgs e, IInputElement relativeTo)
         {
-            Point newTapLocation = e.GetPosition(iInputElement);
+            Point newTapLocation = e.GetPosition(relativeTo);
             Boolean areCloseTaps = false;
             if (_lastTapLocation.HasValue)
             {

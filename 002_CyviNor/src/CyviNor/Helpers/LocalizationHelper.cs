@@ -13,8 +13,7 @@ namespace CyviNor.Helpers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static T GetValue<T>(string key)
         {
-            // The cast throws when the stored value is not of type T.
-            return (T)LocExtension.GetLocalizedValue<T>(key, LocalizeDictionary.Instance, null, null);
+            return LocExtension.GetLocalizedValue<T>(key, LocalizeDictionary.Instance, null, null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -116,13 +116,13 @@ namespace CyviNor.Helpers
 			currentSettings.Vpn.LastConnectedCity = migrator.GetValue<string>("LastConnectedCity", null);
 			currentSettings.Vpn.LastConnectedServer = migrator.GetValue<string>("LastConnectedServer", null);
 			// Any value other than "ConnectToFastestServer" turns connect on startup on.
-			currentSettings.Network.ConnectOnCyviNorStartup = migrator.GetValue("ConnectOnCyviNorStartup", "ConnectToFastestServer").Equals("ConnectToFastestServer") ? false : true;
+			currentSettings.Network.ConnectOnCyviNorStartup = !migrator.GetValue("ConnectOnCyviNorStartup", "ConnectToFastestServer").Equals("ConnectToFastestServer");
 
 			currentSettings.User.Username = migrator.GetValue<string>("Username", null);
 			// The old password is decrypted with DPAPI for the current user, then re-encrypted
 			// with the current entropy; a failed decrypt gives null before Encrypt.
 			currentSettings.User.Password = UnprotectString(migrator.GetValue<string>("Password", null)).Encrypt(App.Entropy);
-			currentSettings.Vpn.ConnectionProtocol = migrator.GetValue<NetworkConnectionType>("ConnectionProtocol", NetworkConnectionType.OpenVPN); ;
+			currentSettings.Vpn.ConnectionProtocol = migrator.GetValue<NetworkConnectionType>("ConnectionProtocol", NetworkConnectionType.OpenVPN);
 			currentSettings.Vpn.OpenVpnProtocol = migrator.GetValue<NetworkProtocolType>("OpenVpnProtocol", NetworkProtocolType.UDP);
 			// 1194 is the standard OpenVPN port.
 			currentSettings.Vpn.Port = migrator.GetValue<ushort>("Port", 1194);
@@ -184,19 +184,19 @@ namespace CyviNor.Helpers
 			{
 				return null;
 			}
-			string plaintText;
+			string plainText;
 			try
 			{
 				// Bytes are decoded with the system ANSI code page, which must match how the old
 				// version encoded them.
-				plaintText = System.Text.Encoding.Default.GetString(ProtectedData.Unprotect(Convert.FromBase64String(encryptedText), _v3entropy, DataProtectionScope.CurrentUser));
+				plainText = System.Text.Encoding.Default.GetString(ProtectedData.Unprotect(Convert.FromBase64String(encryptedText), _v3entropy, DataProtectionScope.CurrentUser));
 			}
 			catch (Exception)
 			{
 				return null;
 			}
 
-			return plaintText;
+			return plainText;
 		}
 
 	}

@@ -209,7 +209,7 @@ namespace CyviNor.Common.Utils
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ShowNotification(string title, string message, NotificationIconType icon)
 		{
-			if (Application.Current?.Windows?.OfType<Window>().FirstOrDefault((Window x) => x.IsActive) == null)
+			if (Application.Current?.Windows?.OfType<Window>().FirstOrDefault(x => x.IsActive) == null)
 			{
 				_eventAggregator.GetEvent<NotificationEvent>().Publish(new NotificationMessage
 				{

@@ -3,13 +3,6 @@ using Prism.Events;
 namespace CyviNor.Events
 {
     /// <summary>
-    /// Used to raise event announcing narrator needs to read message.
-    /// </summary>
-    public class NarratorEvent : PubSubEvent<string>
-    {
-    }
-
-    /// <summary>
     /// The bool payload shows or hides the map loading screen.
     /// </summary>
     public class ShowLoadingMapScreen : PubSubEvent<bool>
