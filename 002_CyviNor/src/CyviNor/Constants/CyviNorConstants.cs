@@ -7,7 +7,7 @@ namespace CyviNor.Constants
         /// keeps its own file (settings.1.2.3.4.json).
         /// </summary>
         public const string AppSettingsFileName = "settings.*.json";
-        public const string AppSettingsFileExtension = "*";
+        public const string AppSettingsFileVersionPlaceholder = "*";
 
         /// <summary>
         /// Dialog parameter keys; they equal the property names DialogViewModel reads them by.

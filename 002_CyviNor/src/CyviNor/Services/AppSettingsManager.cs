@@ -37,10 +37,10 @@ public class AppSettingsManager : IAppSettingsManager
     [MethodImpl(MethodImplOptions.NoInlining)]
     private AppSettingsManager(ILogger logger)
     {
-        // The versioned file name is the base name with its extension placeholder swapped for the
+        // The versioned file name is the base name with its version placeholder swapped for the
         // running assembly version, so each release reads and writes its own file.
         _settingsFileName = CyviNorConstants.AppSettingsFileName.Replace(
-            CyviNorConstants.AppSettingsFileExtension,
+            CyviNorConstants.AppSettingsFileVersionPlaceholder,
             $"{CurrentAssemblyVersion}");
         _locker = new object();
         _debouncer = new UILib.Utils.DebounceDispatcher();
@@ -84,7 +84,7 @@ public class AppSettingsManager : IAppSettingsManager
         var anySettingsUpdates = false;
         // Set only on a fresh or failed start; it decides whether v3 migration is tried, while a
         // carried-over earlier version never triggers it.
-        var initializeErrorCompleted = false;
+        var startedWithDefaults = false;
         try
         {
             if (File.Exists(SettingsFilePath))
@@ -104,7 +104,7 @@ public class AppSettingsManager : IAppSettingsManager
                 else
                 {
                     settings = new AppSettings();
-                    initializeErrorCompleted = true;
+                    startedWithDefaults = true;
                     _logger.LogInformation(
                         "{settings.*.json} file not found! Fresh start, create a brand new settings");
                 }
@@ -119,13 +119,13 @@ public class AppSettingsManager : IAppSettingsManager
             _logger.LogError(ex,
                 "!! Failed to LoadSettingsFromFile(json/v{CurrentAssemblyVersion}) !! New default settings being applied");
             settings = new AppSettings();
-            initializeErrorCompleted = true;
+            startedWithDefaults = true;
             anySettingsUpdates = true;
         }
 
         // Migration runs only onto new default settings, and the IsMigratedFromV3ToV4 flag keeps
         // it from running twice.
-        if (initializeErrorCompleted && !Settings.IsMigratedFromV3ToV4)
+        if (startedWithDefaults && !Settings.IsMigratedFromV3ToV4)
         {
             try
             {
@@ -299,7 +299,7 @@ public class AppSettingsManager : IAppSettingsManager
                         Path.Combine(
                             SettingsDirectory,
                             CyviNorConstants.AppSettingsFileName
-                                .Replace(CyviNorConstants.AppSettingsFileExtension, prevVersion.ToString()));
+                                .Replace(CyviNorConstants.AppSettingsFileVersionPlaceholder, prevVersion.ToString()));
                     appSettings = LoadSettingsFromFile(prevVersionedSettingsFileName);
                     loadedPrevSettings = true;
                     _logger.LogInformation(
@@ -348,12 +348,12 @@ public class AppSettingsManager : IAppSettingsManager
         var missingSettingKeys = false;
         var o = jbase ?? this;
         var t = o.GetType();
-        var jbaseTypes = t.GetProperties().Where(t => t.PropertyType.BaseType.Name == nameof(JsonBase)).ToList();
-        foreach (var jbaseType in jbaseTypes)
+        var sectionProperties = t.GetProperties().Where(p => p.PropertyType.BaseType.Name == nameof(JsonBase)).ToList();
+        foreach (var sectionProperty in sectionProperties)
         {
-            if (jbaseType.GetValue(o) is JsonBase jb)
+            if (sectionProperty.GetValue(o) is JsonBase jb)
             {
-                if (CheckMissingProperties(jbaseType.Name, jb))
+                if (CheckMissingProperties(sectionProperty.Name, jb))
                 {
                     missingSettingKeys = true;
                 }

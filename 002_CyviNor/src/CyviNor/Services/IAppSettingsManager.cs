@@ -20,10 +20,10 @@ namespace CyviNor.Services
 		#region Methods
 
 		/// <summary>
-		/// With debounce set, rapid calls may be merged into one write; pass false to write at
-		/// once.
+		/// With saveNow set the settings are written at once; pass false to merge rapid calls
+		/// into one debounced write.
 		/// </summary>
-		void Save(bool debounce = true);
+		void Save(bool saveNow = true);
 
 		#endregion Methods
 	}

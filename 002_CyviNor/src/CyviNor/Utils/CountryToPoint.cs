@@ -52,11 +52,11 @@ namespace CyviNor.Utils
             // upper-case codes with no padding. The method is called on each stored code with
             // countryCode as the argument, so a null countryCode never throws and simply matches
             // nothing. An empty string also matches nothing, because no stored code is empty.
-            var retVal = _countries.FirstOrDefault(cc => cc.CountryCode.Equals(countryCode, StringComparison.InvariantCulture));
+            var match = _countries.FirstOrDefault(cc => cc.CountryCode.Equals(countryCode, StringComparison.InvariantCulture));
             // FirstOrDefault yields null only when nothing matched, because every entry is a
             // non-null object. A null result therefore means a miss, and only then is DefaultPoint
             // used.
-            return retVal != null ? retVal.Point : DefaultPoint;
+            return match != null ? match.Point : DefaultPoint;
         }
         
 

@@ -30,7 +30,7 @@ namespace CyviNor.Utils
 
                 // A server with no hostname falls back to the fastest-available text rather than
                 // to its city or country.
-                if (component is IServer server and { })
+                if (component is IServer server)
                 {
                     if (!string.IsNullOrEmpty(server.Hostname))
                         return server.Hostname;
@@ -62,7 +62,7 @@ namespace CyviNor.Utils
                 return sb.ToString();
             }
 
-            if (value is NetworkGeolocation geolocation and { })
+            if (value is NetworkGeolocation geolocation)
             {
                 var sb = new StringBuilder();
 

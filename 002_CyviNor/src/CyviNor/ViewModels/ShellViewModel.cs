@@ -199,7 +199,7 @@ namespace CyviNor.ViewModels
 
             RefreshSecondTitle();
 
-            SettingsManager.Settings.PropertyChanged += OnPropertyChanged;
+            SettingsManager.Settings.PropertyChanged += Settings_PropertyChanged;
 
             // Update checks start at construction and then repeat every two hours.
             _sparkleUpdater.StartLoop(true, true, TimeSpan.FromHours(2));
@@ -408,7 +408,7 @@ namespace CyviNor.ViewModels
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void OnPropertyChanged(object? s, PropertyChangedEventArgs e)
+        void Settings_PropertyChanged(object? s, PropertyChangedEventArgs e)
         {
             // Only a change to the launch-at-startup setting refreshes the second title. Other settings changes are
             // ignored.
@@ -520,7 +520,7 @@ namespace CyviNor.ViewModels
         private bool GestureIsExecutable(KeyboardShortcutType? gesture)
         {
             // Shortcuts can run only after sign-in. Prism re-queries CanExecute only when it is
-            // raised, and the shown code never raises it when IsAuthenticated changes.
+            // raised, and nothing raises it when IsAuthenticated changes.
             return IsAuthenticated;
         }
 

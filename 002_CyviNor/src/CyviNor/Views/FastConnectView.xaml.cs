@@ -23,10 +23,10 @@ namespace CyviNor.Views
             InitializeComponent();
             _shellViewModel = dataContext;
             // This handler keeps the view subscribed for as long as the view model lives.
-            _shellViewModel.PropertyChanged += TaskBarMenuViewModel_PropertyChanged;
+            _shellViewModel.PropertyChanged += ShellViewModel_PropertyChanged;
         }
 
-        private void TaskBarMenuViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void ShellViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(ShellViewModel.IsFastConnectViewHidden) )
             {
@@ -39,7 +39,7 @@ namespace CyviNor.Views
                     // The cursor gives the anchor point, which is converted to device coordinates
                     // before placement.
                     var cursorPos = WindowHelper.GetCursorPosition();
-                    var affectedScreen = WindowHelper.GetDeviceCoordinates((Point)cursorPos);
+                    var anchorPoint = WindowHelper.GetDeviceCoordinates((Point)cursorPos);
                     var taskBarInfo = WindowHelper.GetTaskBarInfo();
                     // The window's far corner sits on the cursor, offset away from the taskbar
                     // edge so the popup opens toward the screen centre. A bottom or right bar puts
@@ -47,18 +47,18 @@ namespace CyviNor.Views
                     if (taskBarInfo.Alignment == TaskBarAlignment.Bottom ||
                         taskBarInfo.Alignment == TaskBarAlignment.Right)
                     {
-                        Left = affectedScreen.X - (Width);
-                        Top = affectedScreen.Y - (Height);
+                        Left = anchorPoint.X - (Width);
+                        Top = anchorPoint.Y - (Height);
                     }
                     else if (taskBarInfo.Alignment == TaskBarAlignment.Top)
                     {
-                        Left = affectedScreen.X - (Width);
-                        Top = affectedScreen.Y;
+                        Left = anchorPoint.X - (Width);
+                        Top = anchorPoint.Y;
                     }
                     else if (taskBarInfo.Alignment == TaskBarAlignment.Left)
                     {
-                        Left = affectedScreen.X;
-                        Top = affectedScreen.Y - (Height);
+                        Left = anchorPoint.X;
+                        Top = anchorPoint.Y - (Height);
                     }
                     // Activate and Focus follow Show so the window gets focus; otherwise
                     // Deactivated would not fire when the user clicks elsewhere.
@@ -95,17 +95,17 @@ namespace CyviNor.Views
             // error when GetLastError is nonzero.
             NativeMethods.SetLastError(0);
             int lastError;
-            IntPtr hMenu;
+            IntPtr previousExStyle;
             // A 32-bit process needs SetWindowLong; a 64-bit one needs SetWindowLongPtr.
             if (IntPtr.Size == 4)
             {
-                var check = NativeMethods.IntSetWindowLong(interopWindow.Handle, (int)WindowLongIndexFlags.GWL_EXSTYLE, (int)new IntPtr(exStyle).ToInt64());
+                var previousValue = NativeMethods.IntSetWindowLong(interopWindow.Handle, (int)WindowLongIndexFlags.GWL_EXSTYLE, exStyle);
                 lastError = Marshal.GetLastWin32Error();
-                hMenu = new IntPtr(check);
+                previousExStyle = new IntPtr(previousValue);
             }
             else
             {
-                hMenu = NativeMethods.IntSetWindowLongPtr(interopWindow.Handle, (int)WindowLongIndexFlags.GWL_EXSTYLE, new IntPtr(exStyle));
+                previousExStyle = NativeMethods.IntSetWindowLongPtr(interopWindow.Handle, (int)WindowLongIndexFlags.GWL_EXSTYLE, new IntPtr(exStyle));
                 lastError = Marshal.GetLastWin32Error();
             }
         }

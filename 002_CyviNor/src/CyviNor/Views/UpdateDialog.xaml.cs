@@ -14,7 +14,7 @@ using CyviNor.ViewModels;
 
 namespace CyviNor.Views
 {
-    public partial class UpdateDialog : Window, IUpdateAvailable, System.Windows.Markup.IComponentConnector
+    public partial class UpdateDialog : Window, IUpdateAvailable
     {
         private readonly AppSettingsManager _appSettingsManager;
 
@@ -149,21 +149,21 @@ namespace CyviNor.Views
         void UpdateDialog_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             ShellViewModel.SetShellBusyState(false);
-            var app = System.Windows.Application.Current?.MainWindow;
+            var mainWindow = System.Windows.Application.Current?.MainWindow;
 
-            if (app == null)
+            if (mainWindow == null)
                 return;
             if (!_appSettingsManager.Settings.StartAppHiddenOnWindowsStartup)
             {
-                app.Show();
-                app.Activate();
-                app.Focus();
+                mainWindow.Show();
+                mainWindow.Activate();
+                mainWindow.Focus();
             }
             else
             {
-                app.ShowInTaskbar = true;
-                app.WindowState = WindowState.Minimized;
-                app.ShowInTaskbar = false;
+                mainWindow.ShowInTaskbar = true;
+                mainWindow.WindowState = WindowState.Minimized;
+                mainWindow.ShowInTaskbar = false;
             }
         }
 

@@ -430,13 +430,13 @@ namespace CyviNor.ViewModels.Services
 
       // This token closes the countdown dialog when the debounce fires. The dialog's callback
       // disposes it.
-      var cancellationToken = new CancellationTokenSource();
+      var countdownCancellation = new CancellationTokenSource();
 
       // The debounce runs one pending reconnect per delay. If another one is scheduled before this
       // delay ends, the earlier one is replaced.
       _debounceReconnectTimer.Debounce((int)delayPeriod.TotalMilliseconds, p =>
       {
-        cancellationToken.Cancel();
+        countdownCancellation.Cancel();
         Task.Run(() => ReconnectTask(lastTry)).ConfigureAwait(false);
       });
 
@@ -449,7 +449,7 @@ namespace CyviNor.ViewModels.Services
           _dialogService.ShowClosableDialog(string.Format(Strings.ReconnectTitle, _reconnectAttempts, _settingsManager.Settings.Network.ReconnectTries),
                Strings.ReconnectMessage,
                delayPeriod,
-               cancellationToken.Token,
+               countdownCancellation.Token,
                dialogResult =>
                {
                  // Any button result (not None) means the user dismissed the countdown. Resetting
@@ -464,7 +464,7 @@ namespace CyviNor.ViewModels.Services
                    ConnectionCancellationTokenSource?.Cancel();
                  }
 
-                 cancellationToken.Dispose();
+                 countdownCancellation.Dispose();
                });
         }
 
@@ -547,8 +547,7 @@ namespace CyviNor.ViewModels.Services
       }
       else
       {
-        var d = Math.Pow(2, reconnectAttempts);
-        delayPeriod = TimeSpan.FromSeconds(d);
+        delayPeriod = TimeSpan.FromSeconds(Math.Pow(2, reconnectAttempts));
       }
 
       return delayPeriod;

@@ -275,10 +275,10 @@ namespace CyviNor.ViewModels.Services
             FavoriteLocations.Clear();
             foreach (var favoriteId in _appSettings.Vpn.FavoriteLocations)
             {
-                var l = Cities?.FirstOrDefault(c => c.Id.Equals(favoriteId, StringComparison.OrdinalIgnoreCase));
-                if (l != null)
+                var city = Cities?.FirstOrDefault(c => c.Id.Equals(favoriteId, StringComparison.OrdinalIgnoreCase));
+                if (city != null)
                 {
-                    FavoriteLocations.Add(l);
+                    FavoriteLocations.Add(city);
                 }
             }
 
@@ -300,9 +300,9 @@ namespace CyviNor.ViewModels.Services
             if (best != null)
                 SuggestedLocations.Remove(best);
 
-            var b = SuggestedLocations.FirstOrDefault(loc => loc.Id == newLocation.Id);
-            if (b != null)
-                SuggestedLocations.Remove(b);
+            var newLocationEntry = SuggestedLocations.FirstOrDefault(loc => loc.Id == newLocation.Id);
+            if (newLocationEntry != null)
+                SuggestedLocations.Remove(newLocationEntry);
 
             // add to recents
             if (location != null)
@@ -328,13 +328,13 @@ namespace CyviNor.ViewModels.Services
 
             RaisePropertyChanged(nameof(SuggestedLocations));
             _appSettings.Vpn.SuggestedLocations.Clear();
-            foreach (var location1 in SuggestedLocations)
+            foreach (var suggestedLocation in SuggestedLocations)
             {
                 // Only real location Ids are stored. Best-available is rebuilt in
                 // GetRecentConnections, so it is never written to settings.
-                if (location1 != BestAvailableCountry)
+                if (suggestedLocation != BestAvailableCountry)
                 {
-                    _appSettings.Vpn.SuggestedLocations.Add(location1.Id);
+                    _appSettings.Vpn.SuggestedLocations.Add(suggestedLocation.Id);
                 }
             }
 
@@ -390,19 +390,19 @@ namespace CyviNor.ViewModels.Services
             var cities = new List<ICity>();
             if (SDK.VpnNetworks.Count > 0)
             {
-                var items = SDK.VpnNetworks[0];
-                if (items != null)
+                var network = SDK.VpnNetworks[0];
+                if (network != null)
                 {
                     // The destination is restored before the collections are filled. The new value
                     // compares against the previous one, so a restored destination is also
                     // recorded into the recent list through the property setter.
-                    SetCurrentNetworkDestination(items);
-                    _eventAggregator.GetEvent<RefreshAvailablePorts>().Publish(items.OpenVpnPorts);
+                    SetCurrentNetworkDestination(network);
+                    _eventAggregator.GetEvent<RefreshAvailablePorts>().Publish(network.OpenVpnPorts);
 
-                    countries = [.. items.FindAllItemsByType<ICountry>().OrderBy(country => country.Name)];
+                    countries = [.. network.FindAllItemsByType<ICountry>().OrderBy(country => country.Name)];
                     _countriesdb.Repopulate(countries);
 
-                    cities = [.. items.FindAllItemsByType<ICity>().OrderBy(city => city.Name)];
+                    cities = [.. network.FindAllItemsByType<ICity>().OrderBy(city => city.Name)];
                     _citiesdb.Repopulate(cities);
                     FilteredItems.Repopulate(Cities);
                 }
@@ -473,10 +473,10 @@ namespace CyviNor.ViewModels.Services
             {
                 // A stored favourite can match either a city Id or a country code. In the country
                 // code case, the first city of that country stands in for it.
-                var l = Cities.FirstOrDefault(c => c.Id.Equals(connection, StringComparison.OrdinalIgnoreCase) || c.CountryCode.Equals(connection, StringComparison.OrdinalIgnoreCase));
-                if (l != null)
+                var city = Cities.FirstOrDefault(c => c.Id.Equals(connection, StringComparison.OrdinalIgnoreCase) || c.CountryCode.Equals(connection, StringComparison.OrdinalIgnoreCase));
+                if (city != null)
                 {
-                    FavoriteLocations.Add(l);
+                    FavoriteLocations.Add(city);
                 }
             }
         }

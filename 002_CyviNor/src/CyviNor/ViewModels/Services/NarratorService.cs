@@ -51,9 +51,9 @@ namespace CyviNor.ViewModels.Services
 
                 // The peer may not exist yet. In that case the text is set but nothing is
                 // announced.
-                var parent = UIElementAutomationPeer.FromElement(narratorTextBlock);
+                var peer = UIElementAutomationPeer.FromElement(narratorTextBlock);
 
-                parent?.RaiseAutomationEvent(AutomationEvents.LiveRegionChanged);
+                peer?.RaiseAutomationEvent(AutomationEvents.LiveRegionChanged);
             }, ThreadOption.UIThread, true);
         }
 
@@ -68,9 +68,9 @@ namespace CyviNor.ViewModels.Services
                     narratorTextBlock.Text = narratorText;
 
                     // The live region event is raised from the window's peer, not from the block.
-                    var parent = UIElementAutomationPeer.FromElement(window);
+                    var peer = UIElementAutomationPeer.FromElement(window);
 
-                    parent?.RaiseAutomationEvent(AutomationEvents.LiveRegionChanged);
+                    peer?.RaiseAutomationEvent(AutomationEvents.LiveRegionChanged);
                 }, ThreadOption.UIThread, true);
         }
     }
