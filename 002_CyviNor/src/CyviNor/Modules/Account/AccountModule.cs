@@ -34,10 +34,10 @@ namespace CyviNor.Modules.Account
             AccountView accountView = containerProvider.Resolve<AccountView>();
             var style = Application.Current.Resources["AccountIconStyle"] as Style;
 
-            ModuleRegistration settingsRegistration = new ModuleRegistration { Id = ScreenType.Account, Name = Properties.Strings.Account, View = accountView, IconStyle = style };
+            ModuleRegistration accountRegistration = new ModuleRegistration { Id = ScreenType.Account, Name = Properties.Strings.Account, View = accountView, IconStyle = style };
             // Publishing happens after the view is resolved, so subscribers receive a ready view
             // instance.
-            Aggregator.GetEvent<ModuleRegistrationEvent>().Publish(settingsRegistration);
+            Aggregator.GetEvent<ModuleRegistrationEvent>().Publish(accountRegistration);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -44,11 +44,11 @@ namespace CyviNor.Modules.Info
             // that case the registration goes ahead without an icon.
             Style iconStyle = Application.Current.Resources[j5wkyNJoEQPLa8Rspw.HRi1oSK7k1NQfXUmwB.jaF3pdf1Vb(37196)] as Style;
 #pragma warning disable CS8625 // Cannot convert null literal to non-nullable reference type.
-            CyviNor.Dtos.ModuleRegistration parameters = new CyviNor.Dtos.ModuleRegistration() { Id = CyviNor.Enums.ScreenType.Information, Name = j5wkyNJoEQPLa8Rspw.HRi1oSK7k1NQfXUmwB.jaF3pdf1Vb(26210), View = infoView, IconStyle = iconStyle, };
+            CyviNor.Dtos.ModuleRegistration registration = new CyviNor.Dtos.ModuleRegistration() { Id = CyviNor.Enums.ScreenType.Information, Name = j5wkyNJoEQPLa8Rspw.HRi1oSK7k1NQfXUmwB.jaF3pdf1Vb(26210), View = infoView, IconStyle = iconStyle, };
 #pragma warning restore CS8625 // Cannot convert null literal to non-nullable reference type.
             // The main window adds the screen when it receives this event. It only sees the screen
             // if it subscribed before modules are initialized.
-            Aggregator.GetEvent<CyviNor.Events.ModuleRegistrationEvent>().Publish(parameters);
+            Aggregator.GetEvent<CyviNor.Events.ModuleRegistrationEvent>().Publish(registration);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -39,10 +39,10 @@ namespace CyviNor.Modules.Locations
             // Yields null if the resource is missing or is not a Style; the registration still
             // goes out with a null IconStyle.
             var locationsIconStyle = Application.Current.Resources["LocationsIconStyle"] as Style;
-            var locationsVm = new ModuleRegistration { Id = ScreenType.Servers, Name = "Locations", View = locationsView, IconStyle = locationsIconStyle };
+            var locationsRegistration = new ModuleRegistration { Id = ScreenType.Servers, Name = "Locations", View = locationsView, IconStyle = locationsIconStyle };
             // Subscribers to ModuleRegistrationEvent build the navigation entry for
             // ScreenType.Servers from this payload.
-            Aggregator.GetEvent<ModuleRegistrationEvent>().Publish(locationsVm);
+            Aggregator.GetEvent<ModuleRegistrationEvent>().Publish(locationsRegistration);
         }
 
         /// <summary>

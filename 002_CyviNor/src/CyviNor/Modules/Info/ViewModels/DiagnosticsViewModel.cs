@@ -128,7 +128,7 @@ namespace CyviNor.Modules.Info.ViewModels
                             }
                         }
 
-                        NotificationMessage m;
+                        NotificationMessage notification;
 
                         try
                         {
@@ -147,7 +147,7 @@ namespace CyviNor.Modules.Info.ViewModels
                                 }
                             });
 
-                            m = new NotificationMessage
+                            notification = new NotificationMessage
                             {
                                 IconType = NotificationIconType.Info,
                                 Title = Properties.Strings.SuccessTitle,
@@ -158,7 +158,7 @@ namespace CyviNor.Modules.Info.ViewModels
                         {
                             // The error notification appears only when listing the folder fails,
                             // not when individual files fail.
-                            m = new NotificationMessage
+                            notification = new NotificationMessage
                             {
                                 IconType = NotificationIconType.Error,
                                 Title = Properties.Strings.Error,
@@ -166,7 +166,7 @@ namespace CyviNor.Modules.Info.ViewModels
                             };
                         }
 
-                        _eventAggregator.GetEvent<NotificationEvent>().Publish(m);
+                        _eventAggregator.GetEvent<NotificationEvent>().Publish(notification);
                     }
 
                     CanRemoveDiagnosticFiles = true;

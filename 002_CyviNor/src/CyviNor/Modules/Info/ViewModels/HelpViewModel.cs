@@ -34,12 +34,12 @@ namespace CyviNor.Modules.Info.ViewModels
             }
         }));
 
-        public DelegateCommand StartTutorialCommand => _startTutorialCommand ?? (_startTutorialCommand = new DelegateCommand(ShowTutorialEvent));
+        public DelegateCommand StartTutorialCommand => _startTutorialCommand ?? (_startTutorialCommand = new DelegateCommand(StartTutorial));
 
         /// <summary>
         /// Publishes true on ShowTutorialEvent and then records the click.
         /// </summary>
-        public void ShowTutorialEvent()
+        public void StartTutorial()
         {
             _aggregator.GetEvent<ShowTutorialEvent>().Publish(true);
             Analytics.TrackEvent("TRACK_TUTORIAL_CLICKED");

@@ -110,7 +110,7 @@ namespace CyviNor.Modules.Info.ViewModels
         {
             try
             {
-                UpdateInfo info = await _sparkle.CheckForUpdatesQuietly(true);
+                await _sparkle.CheckForUpdatesQuietly(true);
             }
             catch (Exception exception)
             {

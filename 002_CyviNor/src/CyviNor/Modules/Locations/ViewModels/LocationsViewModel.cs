@@ -83,7 +83,7 @@ namespace CyviNor.Modules.Locations.ViewModels
             {
                 // The command is created lazily on first read and then cached, so every binding
                 // shares one instance.
-                DelegateCommand<VpnSDK.Interfaces.ILocationComponent> expandCmd; if (_expandCmd == null) { expandCmd = new DelegateCommand<VpnSDK.Interfaces.ILocationComponent>(OnExpansionCmd); _expandCmd = expandCmd; }
+                if (_expandCmd == null) { _expandCmd = new DelegateCommand<VpnSDK.Interfaces.ILocationComponent>(OnExpansionCmd); }
                 return _expandCmd;
             }
         }

@@ -50,7 +50,7 @@ namespace CyviNor.Modules.Login.ViewModels
         public LoginViewModel(
             ISDKInternal sdk,
             NotAuthorisedView notAuthorizedView,
-            InProgressView inProgessView,
+            InProgressView inProgressView,
             IDialogService dialogs,
             AppSettingsManager settingsManager,
             ILoggerProvider loggerProvider)
@@ -64,7 +64,7 @@ namespace CyviNor.Modules.Login.ViewModels
             Guard.Requires.NotNull(sdk, nameof(sdk));
             Guard.Requires.NotNull(notAuthorizedView, nameof(notAuthorizedView));
             Guard.Requires.NotNull(settingsManager, nameof(settingsManager));
-            Guard.Requires.NotNull(inProgessView, nameof(inProgessView));
+            Guard.Requires.NotNull(inProgressView, nameof(inProgressView));
 
             // SDK must be assigned before Username and Password are set below, because their
             // setters go through LoginCommand, whose CanLogin reads State.
@@ -75,7 +75,7 @@ namespace CyviNor.Modules.Login.ViewModels
             SettingsManager = settingsManager;
             NotAuthorisedView = notAuthorizedView;
             NotAuthorisedView.DataContext = this;
-            InProgressView = inProgessView;
+            InProgressView = inProgressView;
             InProgressView.DataContext = this;
             Dialogs = dialogs;
             Username = SettingsManager.Settings.User.Username;
@@ -88,7 +88,7 @@ namespace CyviNor.Modules.Login.ViewModels
             {
                 // The in-progress view is set before Execute so it is what shows while the login
                 // runs.
-                MainContent = inProgessView;
+                MainContent = inProgressView;
                 LoginCommand.Execute();
             }
             else
