@@ -15,7 +15,7 @@ namespace MapControl
     {
         public static readonly DependencyProperty LocationProperty = DependencyProperty.RegisterAttached(
             "Location", typeof(Location), typeof(MapPanel),
-            new PropertyMetadata(null, (d, e) => ((d as Visual) is { } v ? VisualTreeHelper.GetParent(v) as MapPanel : null)?.InvalidateArrange()));
+            new PropertyMetadata(null, (d, e) => (d is Visual v ? VisualTreeHelper.GetParent(v) as MapPanel : null)?.InvalidateArrange()));
 
         /// <summary>The map a panel belongs to, inherited down the element tree from the MapBase.</summary>
         internal static readonly DependencyProperty ParentMapProperty = DependencyProperty.RegisterAttached(

@@ -4,9 +4,6 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Media;
 
-/// <summary>
-/// Creates the watermark-effect.
-/// </summary>
 namespace UILibUtils
 {
     /// <summary>

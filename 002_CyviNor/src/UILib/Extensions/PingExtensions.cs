@@ -59,7 +59,7 @@ namespace UILib.Extensions
                     }
 
                     // Guards the ushort conversion, which would overflow above 65535.
-                    if (reply.RoundtripTime > 65535)
+                    if (reply.RoundtripTime > ushort.MaxValue)
                     {
                         return null;
                     }

@@ -27,10 +27,10 @@ namespace UILib.Utils
                 {
                     // Asks for the handle of the window holding the clipboard open, to name the
                     // process that blocks the copy.
-                    IntPtr processID = Interop.NativeMethods.GetOpenClipboardWindow();
+                    IntPtr clipboardWindow = Interop.NativeMethods.GetOpenClipboardWindow();
                     // With no such window, or no process found for it, the null-reference
                     // exception lands in the inner catch, and process comes back null.
-                    process = FindProcess(processID).ProcessName;
+                    process = FindProcess(clipboardWindow).ProcessName;
                     return false;
                 }
                 catch { process = null; }
@@ -39,11 +39,11 @@ namespace UILib.Utils
         }
 
         #region Private Methods
-        static Process FindProcess(IntPtr yourHandle)
+        static Process FindProcess(IntPtr windowHandle)
         {
             // The handle is a window's, so it is matched by the id of the process that owns the
             // window; reading ids opens no process, so none that cannot be opened stops the search.
-            if (Interop.NativeMethods.GetWindowThreadProcessId(yourHandle, out uint processId) == 0)
+            if (Interop.NativeMethods.GetWindowThreadProcessId(windowHandle, out uint processId) == 0)
                 return null;
 
             Process[] processes = Process.GetProcesses();

@@ -20,12 +20,11 @@ namespace UILib.Utils
             {
                 // Encoding.Default is the system ANSI code page, so characters outside it are
                 // lost; UnprotectString uses the same encoding so the two calls stay symmetric.
-                string encryptedText = Convert.ToBase64String(
+                return Convert.ToBase64String(
                           ProtectedData.Protect(
                               Encoding.Default.GetBytes(plainText)
                               , entropy
                               , DataProtectionScope.CurrentUser));
-                return encryptedText;
             }
             catch
             {

@@ -116,9 +116,7 @@ namespace UILib.Utils
             // the nearest screen, which is usually the primary one.
             WindowInteropHelper windowInteropHelper = new WindowInteropHelper(window);
             System.Windows.Forms.Screen? screen = System.Windows.Forms.Screen.FromHandle(windowInteropHelper.Handle);
-            ScreenHelper screenWrapper = new ScreenHelper(screen);
-
-            return screenWrapper;
+            return new ScreenHelper(screen);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -126,9 +124,7 @@ namespace UILib.Utils
         {
             // A point that lies outside every monitor resolves to the nearest screen.
             var screen = System.Windows.Forms.Screen.FromPoint(point);
-            var screenWrapper = new ScreenHelper(screen);
-
-            return screenWrapper;
+            return new ScreenHelper(screen);
         }
 
         /// <summary>

@@ -72,8 +72,7 @@ namespace UILib.Utils
             // Only a TextBlock can be highlighted; attaching this to any other element throws.
             if (!(d is TextBlock))
             {
-                string message = Resources.InvalidOperation_AttachedOnlyToTextBlock;
-                throw new System.InvalidOperationException(message);
+                throw new System.InvalidOperationException(Resources.InvalidOperation_AttachedOnlyToTextBlock);
             }
 
             TextBlock? tb = d as TextBlock;

@@ -70,7 +70,7 @@ namespace Prism.Services.Dialogs
         /// </summary>
         private static void ShowDialog(this IDialogService dialogService, DialogType dialogType, IDialogParameters data, string title, string message, bool canBeIgnored, Action<IDialogResult> callback = null)
         {
-            Guard.Requires.NotNull<IDialogParameters>(data, nameof(data));
+            Guard.Requires.NotNull(data, nameof(data));
 
             data.Add(CyviNorConstants.DIALOG_PARAM_TITLE, title);
             data.Add(CyviNorConstants.DIALOG_PARAM_MESSAGE, message);

@@ -20,10 +20,9 @@ namespace System.Collections.ObjectModel
                 throw new ArgumentNullException("resource");
             }
 
-            Int32 index = -1;
             // Only sources that are set can match; the comparison is Uri equality, so a relative
             // and an absolute form of one path differ.
-            index = resource.MergedDictionaries.ToList().FindIndex(r => r.Source != null && r.Source.Equals(uri));
+            Int32 index = resource.MergedDictionaries.ToList().FindIndex(r => r.Source != null && r.Source.Equals(uri));
             if (index == -1 && nested == true)
             {
                 foreach (ResourceDictionary item in resource.MergedDictionaries)
@@ -50,7 +49,6 @@ namespace System.Collections.ObjectModel
             }
 
             parent = null;
-            index = -1;
             index = resource.MergedDictionaries.ToList().FindIndex(r => r.Source != null && r.Source.Equals(uri));
             if (index == -1 && nested == true)
             {
